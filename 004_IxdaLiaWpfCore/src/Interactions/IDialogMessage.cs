@@ -1,0 +1,20 @@
+using IxdaLia.Pure.Contracts;
+using Pure = IxdaLia.Pure;
+
+using System.Diagnostics.CodeAnalysis;
+using System.Runtime.CompilerServices;
+
+
+namespace IxdaLia.Wpf.Core.Interactions
+{
+    /// <summary>
+    /// Implemented by objects that carry a dialog message; the property is read-only through this
+    /// contract.
+    /// </summary>
+    public interface IDialogMessage
+    {
+        Pure.Contracts.DialogMessage DialogMessage { get; }
+    }
+
+
+}

@@ -1,0 +1,111 @@
+using IxdaLia.Pure.Utils;
+using Newtonsoft.Json;
+using System;
+using System.Net.Http;
+using System.Text;
+using System.Threading.Tasks;
+
+namespace OpenClawInstaller.BigModels
+{
+    internal abstract class BigModelBase : IBigModel
+    {
+        private string _modelName;
+
+        private string _apiKey;
+
+        private string _baseUrl;
+
+        protected BigModelBase(string modelName, string apiKey, string baseUrl = "https://dashscope.aliyuncs.com/compatible-mode/v1")
+        {
+            _modelName = AppUtils.AssertArgumentNotNull(modelName, nameof(modelName));
+            _apiKey = AppUtils.AssertArgumentNotNull(apiKey, nameof(apiKey));
+            _baseUrl = AppUtils.AssertArgumentNotNull(baseUrl, nameof(baseUrl));
+
+        }
+
+        private string RequestJson
+        {
+            get
+            {
+                var dto = new RequestConnectDto(_modelName, new[] {
+                    new RoleContent("system", "You are a helpful assistant."),
+                    new RoleContent("user", "Hello")
+                });
+
+                var json = JsonConvert.SerializeObject(dto);
+                return json;
+            }
+        }
+
+        public async Task<ApiResponse> ConnectAsync()
+        {
+            var baseUrl = _baseUrl.TrimEnd('/') + "/chat/completions";
+
+            // 确保请求 URL 为绝对路径，避免 HttpClient.PostAsync 抛出 InvalidOperationException
+            Uri baseUri;
+            if (!Uri.TryCreate(baseUrl, UriKind.Absolute, out baseUri))
+            {
+                // 如果 _baseUrl 不是绝对地址，返回验证失败
+                return ApiResponse.Failure("API 地址格式不正确。");
+            }
+
+            using (var httpClient = new HttpClient { Timeout = TimeSpan.FromSeconds(30) })
+            {
+                httpClient.DefaultRequestHeaders.Add("Authorization", $"Bearer {_apiKey}");
+
+                var content = new StringContent(RequestJson, Encoding.UTF8, "application/json");
+
+                var response = await httpClient.PostAsync(baseUri, content);
+
+                if (response.IsSuccessStatusCode)
+                {
+                    return ApiResponse.Success();
+                }
+                else
+                {
+                    return ApiResponse.Failure(response.ReasonPhrase);
+                }
+            }
+        }
+    }
+
+    internal class ApiResponse
+    {
+        public bool IsSuccess { get; }
+        public string Message { get; }
+
+        private ApiResponse(bool isSuccess, string message = "")
+        {
+            IsSuccess = isSuccess;
+            Message = message;
+        }
+
+        public static ApiResponse Success() => new ApiResponse(true);
+
+        public static ApiResponse Failure(string message) => new ApiResponse(false, message);
+    }
+
+    struct RequestConnectDto
+    {
+        public RequestConnectDto(string md, RoleContent[] msg)
+        {
+            model = md;
+            messages = msg;
+        }
+
+        public string model { get; }
+        public RoleContent[] messages { get; }
+    }
+
+    public struct RoleContent
+    {
+        public RoleContent(string r, string c)
+        {
+            role = AppUtils.AssertArgumentNotNull(r, "role");
+            content = AppUtils.AssertArgumentNotNull(c, "content");
+        }
+
+        public string role { get; set; }
+        public string content { get; set; }
+    }
+}
