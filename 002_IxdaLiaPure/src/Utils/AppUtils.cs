@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Diagnostics.CodeAnalysis;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 
 namespace IxdaLia.Pure.Utils
@@ -15,11 +16,11 @@ namespace IxdaLia.Pure.Utils
     public static class AppUtils
     {
         /// <exception cref="ArgumentNullException"></exception>
-        public static T AssertNotNull<T>([NotNull] this T? value, string name)
+        public static T AssertNotNull<T>([NotNull] this T? value, [System.Runtime.CompilerServices.CallerArgumentExpression(nameof(value))] string? name = null)
             => value ?? throw new ArgumentNullException(name);
 
         /// <exception cref="ArgumentNullException"></exception>
-        public static T AssertArgumentNotNull<T>([NotNull] this T? value, string name)
+        public static T AssertArgumentNotNull<T>([NotNull] this T? value, [System.Runtime.CompilerServices.CallerArgumentExpression(nameof(value))] string? name = null)
             => value ?? throw new ArgumentNullException(name);
 
         /// <exception cref="AssertionException"></exception>
