@@ -17,6 +17,9 @@ namespace OpenClawInstaller.OpenClaws
     {
         public OpenClawGreen(ILogger logger, IEventAggregator eventAggregator) : base(logger, eventAggregator)
         {
+            // 部署包的目录在第一条openclaw-cn命令（免费模式的models status与登录）之前就要在PATH中
+            MyAppUtils.AddProcessEnvParamPath(Path.Combine(AppConstants.OpenClawEnvDir, "openclaw-cn", "nodejs"));
+            MyAppUtils.AddProcessEnvParamPath(Path.Combine(AppConstants.OpenClawEnvDir, "openclaw-cn", "nodejs", "node_modules"));
         }
 
         protected override string OpenClawCliName => "openclaw-cn";
@@ -24,7 +27,8 @@ namespace OpenClawInstaller.OpenClaws
         public override async Task<bool> InstallOpenClawAsync()
         {
             Info("步骤 2.2: 下载openclaw-cn部署包...");
-            string targetDirPath = AppConstants.OpenClawEnvDir;
+            // 失败时只删除部署包自己的目录，不能删除整个本地应用数据目录
+            string targetDirPath = Path.Combine(AppConstants.OpenClawEnvDir, AppConstants.ExtractZipDirName);
             if (AppConstants.IsOpenClawInstalled)
             {
                 Info("OpenClaw环境已存在，跳过下载和解压。");
@@ -105,8 +109,6 @@ namespace OpenClawInstaller.OpenClaws
         public override Task<bool> StartGateway()
         {
             Info("步骤 4: 启动网关...");
-            MyAppUtils.AddProcessEnvParamPath(Path.Combine(AppConstants.OpenClawEnvDir, "openclaw-cn", "nodejs"));
-            MyAppUtils.AddProcessEnvParamPath(Path.Combine(AppConstants.OpenClawEnvDir, "openclaw-cn", "nodejs", "node_modules"));
             MyAppUtils.TryKillBackProcess(_logger);
             // 网关常驻运行，不等待其退出
             RunCommandAsync("openclaw-cn", "gateway", showOutput: true, showWindow: false);

@@ -26,7 +26,11 @@ namespace OpenClawInstaller.Contracts.New
         [Description("下载并解压部署包完成")]
         Installed,
 
-        InstallFailed=2,
+        /// <summary>
+        /// 下载或解压部署包失败
+        /// </summary>
+        [Description("部署失败")]
+        InstallFailed=9,
 
         #endregion
 
@@ -36,7 +40,7 @@ namespace OpenClawInstaller.Contracts.New
         /// 步骤1：介绍部署步骤
         /// </summary>
         [Description("介绍部署步骤")]
-        Introduce,
+        Introduce=3,
 
         /// <summary>
         /// 步骤2：环境检查(暂时没有真的用到)
@@ -78,7 +82,7 @@ namespace OpenClawInstaller.Contracts.New
         /// 启动失败
         /// </summary>
         [Description("启动失败")]
-        LunchFailed=8
+        LunchFailed=10
         #endregion
 
     }
