@@ -75,8 +75,9 @@ namespace IxdaLia.Pure.Utils
                 RedirectStandardOutput = waitForExit,
                 RedirectStandardError = waitForExit,
             };
-            startInfo.ArgumentList.Add(shell.EndsWith("cmd.exe", StringComparison.OrdinalIgnoreCase) ? "/c" : "-c");
-            startInfo.ArgumentList.Add(command);
+            // cmd.exe 不认 \" 转义（如 msiexec /i "路径"），命令原样跟在 /c 之后；其他 Shell 按一个参数传入
+            if (shell.EndsWith("cmd.exe", StringComparison.OrdinalIgnoreCase)) startInfo.Arguments = "/c " + command;
+            else { startInfo.ArgumentList.Add("-c"); startInfo.ArgumentList.Add(command); }
             var result = new ShellCommandResult();
             try
             {
