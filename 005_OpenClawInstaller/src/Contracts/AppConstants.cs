@@ -1,6 +1,7 @@
 using IxdaLia.Pure.Contracts;
 using IxdaLia.Pure.Extensions;
 using OpenClawInstaller.Pay;
+using Prism.Ioc;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -13,9 +14,9 @@ namespace OpenClawInstaller.Contracts
     internal class AppConstants
     {
         /// <summary>
-        /// OpenClaw代理的Url
+        /// OpenClaw代理的Url（程序的appsettings.json中的OpenClawProxyBaseUrl）
         /// </summary>
-        public const string OpenClawProxyBaseUrl = "http://203.0.113.10/v1";
+        public static string OpenClawProxyBaseUrl => ContainerLocator.Current.Resolve<IConfigManager>().ReadConfigNode<string>(new[] { "OpenClawProxyBaseUrl" });
 
 
         /// <summary>

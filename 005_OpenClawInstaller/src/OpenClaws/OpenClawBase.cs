@@ -1,6 +1,5 @@
 using Newtonsoft.Json;
 using OpenClawInstaller.Contracts;
-using IxdaLia.Pure.Network;
 using IxdaLia.Pure.Utils;
 using OpenClawInstaller.Deploy.Contracts;
 using OpenClawInstaller.Events;
@@ -10,7 +9,6 @@ using Prism.Ioc;
 using System.Diagnostics;
 using System.IO;
 using OpenClawInstaller.Helpers;
-using OpenClawInstaller.Extensions;
 using Microsoft.Win32;
 using System.Windows;
 using OpenClawInstaller.Pay;

@@ -3,7 +3,6 @@ using Newtonsoft.Json.Linq;
 using OpenClawInstaller.Common;
 using OpenClawInstaller.Contracts;
 using OpenClawInstaller.Events;
-using OpenClawInstaller.Services.Contracts;
 using OpenClawInstaller.Utils;
 using System;
 using System.Windows;
@@ -11,7 +10,6 @@ using System.Windows.Controls;
 using System.Windows.Shapes;
 using System.IO;
 using IxdaLia.Pure.Extensions;
-using IxdaLia.Wpf.Atom.Extensions;
 
 namespace OpenClawInstaller.Views
 {
