@@ -33,7 +33,8 @@ namespace IxdaLia.Pure.Contracts
         /// <summary>
         /// 写入配置项
         /// </summary>
-        void WriteConfigNode<T>(T value, IList<string> childKeys);
+        /// <remarks>键可逐个传入，如 WriteConfigNode(true, "HasConfig")</remarks>
+        void WriteConfigNode<T>(T value, params IList<string> childKeys);
 
         /// <summary>
         /// 异步写入配置项
