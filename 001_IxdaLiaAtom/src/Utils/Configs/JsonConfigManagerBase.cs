@@ -108,30 +108,21 @@ namespace IxdaLia.Atom.Utils.Configs
 
         protected override void CleanAllCore()
         {
-            this._business!.Remove();
-            this._business = null;
+            // Empties the BaseNodes object; it stays in the document, as the YAML twin's Clear().
+            this._business!.RemoveAll();
         }
 
+        /// <summary>
+        /// Removes the last key from its parent object; false when a parent is missing or not an
+        /// object, or the leaf is absent.
+        /// </summary>
         protected override bool RemoveCore(IList<string> childKeys)
         {
-            // With a single key, clearing runs whenever that key exists, not just removing that
-            // one key.
-            if (childKeys.Count == 1)
-            {
-                if (this._business![childKeys[0]] != null)
-                {
-                    base.CleanAll();
-                }
+            JToken? token = this._business;
+            foreach (var child in childKeys.Take(childKeys.Count - 1))
+                token = token?[child] as JObject;
 
-                return true;
-            }
-            else
-            {
-                // With several keys, the parent path without the last key is written as null
-                // rather than the leaf being removed.
-                this.WriteConfigNodeCore<string>(null, childKeys.Take(childKeys.Count - 1).ToArray());
-                return true;
-            }
+            return token is JObject parent && parent.Remove(childKeys.Last());
         }
 
         protected override void WriteConfigNodeCore<T>(T value,IList<string> childKeys)
