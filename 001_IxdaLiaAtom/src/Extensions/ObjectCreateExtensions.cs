@@ -69,10 +69,9 @@ namespace IxdaLia.Atom.Extensions
                     .FirstOrDefault(c =>
                     {
                         var ps = c.GetParameters();
-                        // Null entries in argTypes never occur because of the typeof(object)
-                        // fallback, so this check relies only on IsAssignableFrom.
+                        // A null argument fits any parameter here; null to a non-nullable value type fails below.
                         return ps.Length == argTypes.Length &&
-                               ps.Zip(argTypes, (p, a) => a == null || p.ParameterType.IsAssignableFrom(a)).All(b => b);
+                               ps.Zip(args, (p, a) => a == null || p.ParameterType.IsAssignableFrom(a.GetType())).All(b => b);
                     });
 
                 if (ctor == null)
