@@ -89,26 +89,23 @@ namespace IxdaLia.Pure.Extensions
 
         public static MethodCallExpression ToStartsWith(this Expression left, object value)
         {
-            // The value argument is not used here: the call takes a new string parameter, so the
-            // returned expression has an unbound parameter that the caller must supply when
-            // building the lambda.
             return left.ToUnstaticMethod(
                 "StartsWith",
-                Express.CreateParameter<string>());
+                Expression.Constant(value, typeof(string)));
         }
 
         public static MethodCallExpression ToEndsWith(this Expression left, object value)
         {
             return left.ToUnstaticMethod(
                 "EndsWith",
-                Express.CreateParameter<string>());
+                Expression.Constant(value, typeof(string)));
         }
 
         public static MethodCallExpression ToContains(this Expression left, object value)
         {
             return left.ToUnstaticMethod(
                 "Contains",
-                Express.CreateParameter<string>());
+                Expression.Constant(value, typeof(string)));
         }
 
         public static Expression ToOperation(this Expression left, Operator @operator, object value)
@@ -151,7 +148,7 @@ namespace IxdaLia.Pure.Extensions
         }
 
         public static MethodCallExpression ToUnstaticMethod(this Expression instance, string methodName,
-                                                            params ParameterExpression[] paramExps)
+                                                            params Expression[] paramExps)
         {
             instance.AssertNotNull(nameof(instance));
             methodName.AssertNotNull(nameof(methodName));
