@@ -52,28 +52,39 @@ namespace IxdaLia.Pure.Extensions
 
             // 参数 (object[] args)
             var args_ = Expression.Parameter(typeof(object[]), "args");
-            var argsExpressions = new Expression[argTypes.Length];
+            // Each argument is converted to the chosen constructor's parameter type; parameters
+            // beyond the arguments take their default values.
+            var parameters = ctor.GetParameters();
+            var argsExpressions = new Expression[parameters.Length];
 
-            for (var i = 0; i < argTypes.Length; i++)
+            for (var i = 0; i < parameters.Length; i++)
             {
+                var paramType = parameters[i].ParameterType;
+                if (i >= argTypes.Length) // 缺省参数
+                {
+                    var defaultValue = parameters[i].DefaultValue;
+                    argsExpressions[i] = defaultValue is null ? Expression.Default(paramType) : Expression.Convert(Expression.Constant(defaultValue), paramType);
+                    continue;
+                }
+
                 var indexConstant = Expression.Constant(i);
                 var paramExpression = Expression.ArrayIndex(args_, indexConstant);
 
                 // A null in a value-type slot becomes default(T) instead of failing on unboxing. A
                 // null argument never reaches this branch, because its type was taken as object.
-                if (argTypes[i].IsValueType)// 值类型
+                if (paramType.IsValueType)// 值类型
                 {
                     // val != null ? (int)val : default(int)
                     var conditionExp = Expression.Condition( // 条件运算，当三个参数 ...
                         Expression.Equal(paramExpression, Expression.Constant(null)), // object值是否为null ? 
-                        Expression.Default(argTypes[i]), // 是 -> default(int)
-                        Expression.Convert(paramExpression, argTypes[i]) // 否 -> (int)val
+                        Expression.Default(paramType), // 是 -> default(int)
+                        Expression.Convert(paramExpression, paramType) // 否 -> (int)val
                     );
                     argsExpressions[i] = conditionExp;
                 }
                 else
                 {
-                    argsExpressions[i] = Expression.Convert(paramExpression, argTypes[i]);
+                    argsExpressions[i] = Expression.Convert(paramExpression, paramType);
                 }
             }
 
