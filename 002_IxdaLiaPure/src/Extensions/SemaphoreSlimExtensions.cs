@@ -25,26 +25,26 @@ namespace IxdaLia.Pure.Extensions
 
         public static async Task<IDisposable> LockAsync(this SemaphoreSlim semaphoreSlim, int millisecondsTimeout)
         {
-            await semaphoreSlim.WaitAsync(millisecondsTimeout);
-            return semaphoreSlim.GetDispose();
+            var taken = await semaphoreSlim.WaitAsync(millisecondsTimeout);
+            return semaphoreSlim.GetDispose(taken);
         }
 
         public static async Task<IDisposable> LockAsync(this SemaphoreSlim semaphoreSlim, int millisecondsTimeout, CancellationToken cancellationToken)
         {
-            await semaphoreSlim.WaitAsync(millisecondsTimeout, cancellationToken);
-            return semaphoreSlim.GetDispose();
+            var taken = await semaphoreSlim.WaitAsync(millisecondsTimeout, cancellationToken);
+            return semaphoreSlim.GetDispose(taken);
         }
 
         public static async Task<IDisposable> LockAsync(this SemaphoreSlim semaphoreSlim, TimeSpan timeout)
         {
-            await semaphoreSlim.WaitAsync(timeout);
-            return semaphoreSlim.GetDispose();
+            var taken = await semaphoreSlim.WaitAsync(timeout);
+            return semaphoreSlim.GetDispose(taken);
         }
 
         public static async Task<IDisposable> LockAsync(this SemaphoreSlim semaphoreSlim, TimeSpan timeout, CancellationToken cancellationToken)
         {
-            await semaphoreSlim.WaitAsync(timeout, cancellationToken);
-            return semaphoreSlim.GetDispose();
+            var taken = await semaphoreSlim.WaitAsync(timeout, cancellationToken);
+            return semaphoreSlim.GetDispose(taken);
         }
 
         public static IDisposable Lock(this SemaphoreSlim semaphoreSlim)
@@ -61,32 +61,32 @@ namespace IxdaLia.Pure.Extensions
 
         public static IDisposable Lock(this SemaphoreSlim semaphoreSlim, int millisecondsTimeout)
         {
-            semaphoreSlim.Wait(millisecondsTimeout);
-            return semaphoreSlim.GetDispose();
+            var taken = semaphoreSlim.Wait(millisecondsTimeout);
+            return semaphoreSlim.GetDispose(taken);
         }
 
         public static IDisposable Lock(this SemaphoreSlim semaphoreSlim, int millisecondsTimeout, CancellationToken cancellationToken)
         {
-            semaphoreSlim.Wait(millisecondsTimeout, cancellationToken);
-            return semaphoreSlim.GetDispose();
+            var taken = semaphoreSlim.Wait(millisecondsTimeout, cancellationToken);
+            return semaphoreSlim.GetDispose(taken);
         }
 
         public static IDisposable Lock(this SemaphoreSlim semaphoreSlim, TimeSpan timeout)
         {
-            semaphoreSlim.Wait(timeout);
-            return semaphoreSlim.GetDispose();
+            var taken = semaphoreSlim.Wait(timeout);
+            return semaphoreSlim.GetDispose(taken);
         }
 
         public static IDisposable Lock(this SemaphoreSlim semaphoreSlim, TimeSpan timeout, CancellationToken cancellationToken)
         {
-            semaphoreSlim.Wait(timeout, cancellationToken);
-            return semaphoreSlim.GetDispose();
+            var taken = semaphoreSlim.Wait(timeout, cancellationToken);
+            return semaphoreSlim.GetDispose(taken);
         }
 
         /// <summary>
-        /// Each handle releases once per Dispose call, so disposing the same handle twice releases
-        /// twice.
+        /// The handle releases once, on its first Dispose, and only when the count was taken: after a
+        /// timed-out wait it releases nothing.
         /// </summary>
-        private static IDisposable GetDispose(this SemaphoreSlim semaphoreSlim) => new DisposeAction(() => { semaphoreSlim.Release(); });
+        private static IDisposable GetDispose(this SemaphoreSlim semaphoreSlim, bool taken = true) => new DisposeAction(() => { if (taken) semaphoreSlim.Release(); });
     }
 }
