@@ -40,6 +40,7 @@ namespace IxdaLia.Pure.Utils.Datas
         private ConcurrentQueue<DataEntry> _dataQueue;
         protected IFlushWriter _flushWriter;
         protected readonly string _name;
+        protected readonly Encoding? _encoding;
 
         #endregion
 
@@ -47,8 +48,8 @@ namespace IxdaLia.Pure.Utils.Datas
 
         public BufferRecorderBase(string name, Encoding encoding = null)
         {
-            // The encoding argument is accepted but not stored here.
             _name = name.AssertArgumentNotNull(nameof(name));
+            _encoding = encoding;
             _dataQueue = new ConcurrentQueue<DataEntry>();
         }
 
@@ -175,7 +176,8 @@ namespace IxdaLia.Pure.Utils.Datas
 
         protected override void DisposeCore()
         {
-            // Anything still queued is thrown away rather than written.
+            // The base waits for the loop, which runs on while the queue holds entries, so the
+            // backlog is written first; only what is queued after that is thrown away.
             base.DisposeCore();
 
             // ConcurrentQueue<T> 本身是线程安全的，不需要自行实现lock

@@ -28,11 +28,10 @@ namespace IxdaLia.Pure.Utils.Datas
 
         protected override IFlushWriter CreateWriter(DataEntry entry)
         {
-            // The file name uses today's date, not the entry's, and a header row of property names
-            // is written each time a writer is opened, including when appending to an existing
-            // file.
-            var writer = new ObjectFileWriter(_name, DateTime.Today, _enumFileExtension, _baseDir);
-            writer.Write(ToColumnName(entry.Data));
+            // The file name uses today's date, not the entry's. The header row of property names
+            // is written only into a new (empty) file, not when appending to an existing one.
+            var writer = new ObjectFileWriter(_name, DateTime.Today, _enumFileExtension, _baseDir, true, _encoding);
+            if (writer.BaseStream.Length == 0) writer.Write(ToColumnName(entry.Data));
             return writer;
         }
 
