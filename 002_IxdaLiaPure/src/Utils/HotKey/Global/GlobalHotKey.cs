@@ -3,6 +3,8 @@ using IxdaLia.Pure.Extensions;
 using IxdaLia.Pure.Utils.HotKey.Contracts;
 using System;
 using System.Linq;
+using System.Runtime.InteropServices;
+using System.Threading;
 
 namespace IxdaLia.Pure.Utils.HotKey.Global
 {
@@ -12,6 +14,14 @@ namespace IxdaLia.Pure.Utils.HotKey.Global
     public class GlobalHotKey : HotKeyBase<CustomKeys, CustomModifierKeys>, IGlobalHotKey
     {
         internal IntPtr _hwnd;
+        static int _lastCode;
+        bool _registered;
+
+        [DllImport("user32", SetLastError = true)]
+        static extern bool RegisterHotKey(IntPtr hWnd, int id, CustomModifierKeys fsModifiers, CustomKeys vk);
+
+        [DllImport("user32", SetLastError = true)]
+        static extern bool UnregisterHotKey(IntPtr hWnd, int id);
 
         /// <summary>
         /// 通过文本字符串来初始化<see cref="GlobalHotKey"/>类的新实例。
@@ -35,8 +45,8 @@ namespace IxdaLia.Pure.Utils.HotKey.Global
 
             var key = CustomKeys.None;
             var modifierkey = CustomModifierKeys.None;
-            // The usable flag in the text is never read, since "True" parses as no modifier and no
-            // key; isUsable keeps the defaultUsable argument.
+            // The stored usable flag ("True"/"False") is read; defaultUsable applies only when the
+            // text has none.
             var isUsable = defaultUsable;
 
             foreach (var item in skeys.Skip(1).Where(s => !s.IsNullOrBlank()))
@@ -56,6 +66,10 @@ namespace IxdaLia.Pure.Utils.HotKey.Global
                 else if (Enum.TryParse(item, out CustomKeys value))
                 {
                     key = value;
+                }
+                else if (bool.TryParse(item, out var usable))
+                {
+                    isUsable = usable;
                 }
             }
 
@@ -97,7 +111,28 @@ namespace IxdaLia.Pure.Utils.HotKey.Global
         /// <summary>
         /// 此GlobalHotKey的Code。
         /// </summary>
-        public int Code { get; private set; }
+        public int Code { get; private set; } = Interlocked.Increment(ref _lastCode);
+
+        /// <summary>
+        /// 以<see cref="Code"/>向窗口注册当前的组合键；同一Code上的旧组合键先被注销，因为系统会将其与新组合键一同保留。
+        /// </summary>
+        protected override bool TryRegisterInternal()
+        {
+            TryUnRegisterInternal();
+            return _registered = RegisterHotKey(_hwnd, Code, ModifierKey, SelectedKey);
+        }
+
+        /// <summary>
+        /// 注销以<see cref="Code"/>注册的组合键，尚未注册时直接返回<see langword="true"/>。
+        /// </summary>
+        protected override bool TryUnRegisterInternal()
+        {
+            if (_registered)
+            {
+                _registered = !UnregisterHotKey(_hwnd, Code);
+            }
+            return !_registered;
+        }
 
         /// <summary>
         /// 返回修饰按键<see cref="CustomModifierKeys"/>。
