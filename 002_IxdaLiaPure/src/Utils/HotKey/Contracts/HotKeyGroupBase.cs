@@ -196,6 +196,13 @@ public abstract class HotKeyGroupBase<EK, MK> : NotifyBase, IHotKeyGroup<EK, MK>
     /// <inheritdoc />
     protected override void DisposeCore()
     {
+        // Hotkeys still registered are released with the group, so their combinations are free
+        // to be registered again.
+        foreach (var item in HotKeys)
+        {
+            item.IsUsable = false;
+            item.Submit();
+        }
         HotKeys.Clear();
         // After disposal HotKeys is null, so Count throws NullReferenceException.
         HotKeys = null!;
