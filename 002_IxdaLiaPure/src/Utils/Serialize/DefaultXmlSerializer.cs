@@ -61,7 +61,9 @@ namespace IxdaLia.Pure.Utils.Serialize
                     using (var xmlWriter = XmlWriter.Create(memoryStream, _writerSettings))
                     {
                         serializer.Serialize(xmlWriter, obj, _namespaces);
-                        return _encoding.GetString(memoryStream.ToArray());
+                        // The writer puts the encoding's byte-order mark first; it is dropped so the
+                        // string begins with the XML declaration.
+                        return _encoding.GetString(memoryStream.ToArray()).TrimStart('\uFEFF');
                     }
                 }
             }
