@@ -52,9 +52,9 @@ public static class ZipHelper
         {
             foreach (string file in files)
             {
-                // The entry name is the path with the source directory and one separator cut off.
-                // For example, "C:\src" and "C:\src\a\b.txt" give "a\b.txt".
-                ZipArchiveEntry entry = archive.CreateEntry(file.Substring(sourceDirectory.Length + 1));
+                // The entry name is the path relative to the source directory, with or without a
+                // trailing separator. For example, "C:\src" and "C:\src\a\b.txt" give "a\b.txt".
+                ZipArchiveEntry entry = archive.CreateEntry(Path.GetRelativePath(sourceDirectory, file));
                 entry.LastWriteTime = File.GetLastWriteTime(file);
 
                 using FileStream fileStream = File.OpenRead(file);
