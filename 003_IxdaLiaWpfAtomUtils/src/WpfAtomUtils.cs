@@ -406,11 +406,12 @@ namespace IxdaLia.Wpf.Atom.Utils
         /// <summary>
         /// An absolute Source must equal the URI. A relative Source only needs to occur inside it,
         /// so "/IxdaLia.Wpf.Core;component/Resources/DarkTheme.xaml" matches the dark pack URI.
+        /// A dictionary without a Source never matches.
         /// </summary>
         internal static bool ResourceEquals(ResourceDictionary resource, string uri)
-            => resource.Source.IsAbsoluteUri ?
+            => resource.Source != null && (resource.Source.IsAbsoluteUri ?
              uri.EqualsIgnoreCase(resource.Source.OriginalString, StringComparison.CurrentCultureIgnoreCase) :
-             uri.ContainsIgnoreCase(resource.Source.OriginalString, StringComparison.CurrentCultureIgnoreCase);
+             uri.ContainsIgnoreCase(resource.Source.OriginalString, StringComparison.CurrentCultureIgnoreCase));
 
         /// <summary>
         /// 添加全局异常处理

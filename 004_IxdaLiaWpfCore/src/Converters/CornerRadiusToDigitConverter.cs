@@ -22,28 +22,28 @@ public class CornerRadiusToDigitConverter : IValueConverter
             {
                 if ((radius & EnumCornerRadius.LeftTop) != 0)
                 {
-                    return cornerRadius.TopLeft;
+                    return cornerRadius.TopLeft * 2;
                 }
                 else if ((radius & EnumCornerRadius.RightTop) != 0)
                 {
-                    return cornerRadius.TopRight;
+                    return cornerRadius.TopRight * 2;
                 }
                 else if ((radius & EnumCornerRadius.RightBottom) != 0)
                 {
-                    return cornerRadius.BottomRight;
+                    return cornerRadius.BottomRight * 2;
                 }
                 else if ((radius & EnumCornerRadius.LeftBottom) != 0)
                 {
-                    return cornerRadius.BottomLeft;
+                    return cornerRadius.BottomLeft * 2;
                 }
             }
             else if (parameter is CornerRadiusParameterWrapper wrapper)
             {
                 // The multiplier starts at 2 to undo the default half-value radius.
                 double multiplier = 2;
-                // When the parse fails, TryParse sets the multiplier to 0, so the result is 0.
+                // A divisor of zero or one that does not parse keeps the multiplier of 2.
                 if (wrapper.Divisor is not null
-                    && double.TryParse(wrapper.Divisor.ToString(), out multiplier)) { }
+                    && double.TryParse(wrapper.Divisor.ToString(), out var m) && m != 0) { multiplier = m; }
 
                 var direction = wrapper.Direction;
                 if ((direction & EnumCornerRadius.LeftTop) != 0)
@@ -70,7 +70,7 @@ public class CornerRadiusToDigitConverter : IValueConverter
                 return cornerRadius.TopLeft * multiplier;
             }
 
-            return cornerRadius.TopLeft;
+            return cornerRadius.TopLeft * 2;
         }
 
         return value;

@@ -78,7 +78,7 @@ public class DigitToCornerRadiusConverter : IValueConverter
     /// <inheritdoc />
     public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
     {
-        // ConvertBack returns the first flagged corner, checked in the order LeftTop, RightTop,
+        // ConvertBack returns twice the first flagged corner, checked in the order LeftTop, RightTop,
         // RightBottom, LeftBottom.
         if (value is CornerRadius cornerRadius)
         {
@@ -86,19 +86,19 @@ public class DigitToCornerRadiusConverter : IValueConverter
             {
                 if ((radius & EnumCornerRadius.LeftTop) != 0)
                 {
-                    return cornerRadius.TopLeft;
+                    return cornerRadius.TopLeft * 2;
                 }
                 else if ((radius & EnumCornerRadius.RightTop) != 0)
                 {
-                    return cornerRadius.TopRight;
+                    return cornerRadius.TopRight * 2;
                 }
                 else if ((radius & EnumCornerRadius.RightBottom) != 0)
                 {
-                    return cornerRadius.BottomRight;
+                    return cornerRadius.BottomRight * 2;
                 }
                 else if ((radius & EnumCornerRadius.LeftBottom) != 0)
                 {
-                    return cornerRadius.BottomLeft;
+                    return cornerRadius.BottomLeft * 2;
                 }
             }
             else if (parameter is CornerRadiusParameterWrapper wrapper)
@@ -106,10 +106,9 @@ public class DigitToCornerRadiusConverter : IValueConverter
                 // The multiplier starts at 2 so that the default half-value radius converts back
                 // to the full value.
                 double multiplier = 2;
-                // When the parse fails, TryParse sets the multiplier to 0, so the result is 0 and
-                // not twice the radius.
+                // A divisor of zero or one that does not parse keeps the multiplier of 2.
                 if (wrapper.Divisor is not null
-                    && double.TryParse(wrapper.Divisor.ToString(), out multiplier)) { }
+                    && double.TryParse(wrapper.Divisor.ToString(), out var m) && m != 0) { multiplier = m; }
 
                 var direction = wrapper.Direction;
                 if ((direction & EnumCornerRadius.LeftTop) != 0)
@@ -136,8 +135,8 @@ public class DigitToCornerRadiusConverter : IValueConverter
                 return cornerRadius.TopLeft * multiplier;
             }
 
-            // Any other parameter, or a direction with no flag set, returns the top-left radius.
-            return cornerRadius.TopLeft;
+            // Any other parameter, or a direction with no flag set, returns twice the top-left radius.
+            return cornerRadius.TopLeft * 2;
         }
 
         return value;

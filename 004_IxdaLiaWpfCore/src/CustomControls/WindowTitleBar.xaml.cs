@@ -20,6 +20,8 @@ public partial class WindowTitleBar : UserControl
         this.InitializeComponent();
         // Dragging is handled on the whole bar, not on a single part of it.
         this.MouseMove += this.Move_OnMouseMove;
+        // CanResize defaults to true, which raises no change, so its double-click binding is added here.
+        OnCanResizeChanged(this, new DependencyPropertyChangedEventArgs(CanResizeProperty, false, this.CanResize));
     }
 
     #region Property
@@ -125,9 +127,8 @@ public partial class WindowTitleBar : UserControl
             if (e.NewValue is not true)
             {
                 var bindings = bar.InputBindings;
-                // Removing at index k shifts later bindings down by one, so the binding that moves
-                // into slot k is not checked in this pass.
-                for (int k = 0; k < bindings.Count; k++)
+                // Walks backwards so removing at index k does not shift the bindings still to check.
+                for (int k = bindings.Count - 1; k >= 0; k--)
                 {
                     if (bindings[k] is MouseBinding mouseBinding 
                         && mouseBinding.MouseAction == MouseAction.LeftDoubleClick
