@@ -3,6 +3,7 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Data;
 using System.Windows.Input;
+using IxdaLia.Wpf.Atom.Attaches;
 using Microsoft.Xaml.Behaviors;
 
 namespace IxdaLia.Wpf.Core.Interactions
@@ -19,18 +20,21 @@ namespace IxdaLia.Wpf.Core.Interactions
             base.OnAttached();
 
             // Command and parameter bind to the attached properties on the nearest TextBoxBase
-            // ancestor, so the target text box supplies the command to run on Return.
+            // ancestor, so the target text box supplies the command to run on Return. The paths name
+            // the properties themselves: a "(MyAttachProperty.Command)" string does not resolve in code.
             BindingOperations.SetBinding(_enterKeyBinding, InputBinding.CommandProperty,
-                new Binding("(MyAttachProperty.Command)")
+                new Binding
                 {
+                    Path = new PropertyPath(MyAttachProperty.CommandProperty),
                     RelativeSource = new RelativeSource(RelativeSourceMode.FindAncestor,
                         typeof(TextBoxBase), 1)
                 });
 
 
             BindingOperations.SetBinding(_enterKeyBinding, InputBinding.CommandParameterProperty,
-                new Binding("(MyAttachProperty.CommandParameter)")
+                new Binding
                 {
+                    Path = new PropertyPath(MyAttachProperty.CommandParameterProperty),
                     RelativeSource = new RelativeSource(RelativeSourceMode.FindAncestor,
                         typeof(TextBoxBase), 1)
                 });
