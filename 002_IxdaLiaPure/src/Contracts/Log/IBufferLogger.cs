@@ -6,7 +6,7 @@ namespace IxdaLia.Pure.Contracts.Log
     public interface IBufferLogger : ILogger
     {
         /// <summary>
-        /// 唤醒后台写入
+        /// 将已排队的日志全部写入后返回
         /// </summary>
         void Flush();
     }

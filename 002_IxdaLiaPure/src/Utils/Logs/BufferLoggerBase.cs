@@ -20,6 +20,7 @@ namespace IxdaLia.Pure.Utils.Logs
         private AutoResetEvent? _writeEvent;
         private volatile bool _isRunning;
         private Task? _writeTask;
+        private readonly object _writeLock = new object();
 
         public int MaxBatchCount { get; }
 
@@ -46,15 +47,20 @@ namespace IxdaLia.Pure.Utils.Logs
         }
 
         /// <summary>
-        /// Only wakes the writer early; it does not wait for the write to finish.
+        /// Writes every queued entry before it returns.
         /// </summary>
-        public void Flush() => _writeEvent!.Set();
+        public void Flush()
+        {
+            var batch = new List<LogEntry>();
+            while (WriteBatch(batch)) { }
+        }
 
         protected override void DisposeCore()
         {
-            // Order matters: stop accepting, wake the loop so it drains, wait up to 5 s, then
-            // discard what is left.
+            // Order matters: stop accepting, write what is queued, wake the loop so it ends, wait
+            // up to 5 s.
             _isRunning = false;
+            Flush();
             _writeEvent!.Set();
             try
             {
@@ -62,9 +68,6 @@ namespace IxdaLia.Pure.Utils.Logs
             }
             finally
             {
-                // Entries still queued after the wait are dropped unwritten.
-                while (_logQueue!.TryDequeue(out _)) { }
-
                 _logQueue = null;
                 _writeEvent.Dispose();
                 _writeEvent = null;
@@ -94,6 +97,19 @@ namespace IxdaLia.Pure.Utils.Logs
             while (_isRunning || !_logQueue!.IsEmpty)
             {
                 _writeEvent!.WaitOne(CalculateWaitTime());
+                WriteBatch(batch);
+            }
+        }
+
+        /// <summary>
+        /// Takes and writes one batch. The lock keeps Flush and the writer thread from using the
+        /// writers at once.
+        /// </summary>
+        /// <returns>whether any entry was written</returns>
+        private bool WriteBatch(List<LogEntry> batch)
+        {
+            lock (_writeLock)
+            {
                 while (_logQueue!.TryDequeue(out var entry))
                 {
                     batch.Add(entry);
@@ -103,11 +119,11 @@ namespace IxdaLia.Pure.Utils.Logs
                         break;
                 }
 
-                if (batch.Count > 0)
-                {
-                    WriteEntries(batch);
-                    batch.Clear();
-                }
+                if (batch.Count == 0)
+                    return false;
+                WriteEntries(batch);
+                batch.Clear();
+                return true;
             }
         }
 
