@@ -47,9 +47,13 @@ namespace IxdaLia.Pure.Utils.ObjectPool
             Refresh();
         }
 
+        /// <summary>
+        /// An object handed out again is neither recycled nor disposed.
+        /// </summary>
         internal AbstractRecyclable<T> Offer()
         {
             Recycled = false;
+            IsDisposed = false;
             return this;
         }
 

@@ -79,15 +79,17 @@ namespace IxdaLia.Pure.Utils.ObjectPool
                 {
                     return;
                 }
-                var effective = _buffer.Where(i => i.ExpiredTime > currentTime).ToArray();
-                while (_buffer.TryDequeue(out var item))
+                // Each object queued now is taken once: an unexpired one goes back to the queue, an
+                // expired one is disposed unlinked.
+                for (int n = _buffer.Count; n > 0 && _buffer.TryDequeue(out var item); n--)
                 {
+                    if (item.ExpiredTime > currentTime)
+                    {
+                        _buffer.Enqueue(item);
+                        continue;
+                    }
                     item.DisConnAndDispose();
                     Interlocked.Decrement(ref _count);
-                }
-                foreach (var item in effective)
-                {
-                    item.SetHirer(this).Dispose();
                 }
                 RefreshState();
             };
@@ -122,8 +124,7 @@ namespace IxdaLia.Pure.Utils.ObjectPool
                 if (_buffer!.TryDequeue(out item))
                 {
                     Interlocked.Decrement(ref _count);
-                    // Clears Recycled so the object can be returned again. Objects from the fast
-                    // slot were never marked, so they skip this.
+                    // Clears Recycled and IsDisposed so the object can be used and returned again.
                     item.Offer();
                     RefreshState();
                     return item!;
@@ -132,7 +133,7 @@ namespace IxdaLia.Pure.Utils.ObjectPool
                 // counts queued objects only, so it is not incremented here.
                 return (T)_supply!().SetHirer(this);
             }
-            return item;
+            return (T)item.Offer();
         }
 
         /// <summary>
@@ -159,16 +160,17 @@ namespace IxdaLia.Pure.Utils.ObjectPool
             // A single pass: each break jumps to the shared return true.
             do
             {
-                // The empty fast slot is preferred. Its object is not marked Recycled and does not
-                // count toward Capacity.
+                // The empty fast slot is preferred. Its object is not marked Recycled; it takes one
+                // place of Capacity.
                 if (_fastItem is null && Interlocked.CompareExchange(ref _fastItem, obj, null!) is null)
                 {
                     break;
                 }
-                // Reserves a count slot first. When over Capacity the object is disposed unlinked
-                // and the reservation is undone, yet true is still returned. E.g. with Capacity 8
-                // and 8 queued, the ninth return is disposed.
-                if (Interlocked.Increment(ref _count) > Capacity)
+                // Reserves a count slot first. When the fast slot and the queue would hold more than
+                // Capacity the object is disposed unlinked and the reservation is undone, yet true
+                // is still returned. E.g. with Capacity 8, the fast slot and 7 queued, the next
+                // return is disposed.
+                if (Interlocked.Increment(ref _count) >= Capacity)
                 {
                     obj.DisConnAndDispose();
                     Interlocked.Decrement(ref _count);
