@@ -58,16 +58,8 @@ namespace IxdaLia.Pure.Utils
                         //立即退出
                         yield break;
                     }
-                    // Each later row starts from a clone of the previous model, so a column that
-                    // is DBNull keeps the prior row's value instead of the default.
-                    if (tempModel == null)
-                    {
-                        tempModel = new T();
-                    }
-                    else
-                    {
-                        tempModel = (T)tempModel.Clone();
-                    }
+                    // Each row starts from a new model, so a DBNull column keeps the default.
+                    tempModel = new T();
 
                     foreach (var prop in propArr)
                     {
@@ -103,16 +95,7 @@ namespace IxdaLia.Pure.Utils
                 {
                     yield break;
                 }
-                // Same clone-and-overwrite pattern as the reader overload: DBNull cells inherit
-                // the previous row's value.
-                if (tempModel == null)
-                {
-                    tempModel = new T();
-                }
-                else
-                {
-                    tempModel = (T)tempModel.Clone();
-                }
+                tempModel = new T();
 
                 foreach (var prop in propArr)
                 {
@@ -157,8 +140,7 @@ namespace IxdaLia.Pure.Utils
                 DataRow dRow = dataTable.NewRow();
                 for (int i = 0; i < propArr.Length; i++)
                 {
-                    // A null property value is assigned as null, which DataRow rejects; DBNull is
-                    // required for empty cells.
+                    // A null property value is stored as DBNull.
                     dRow[propArr[i].GetColumnName()] = propArr[i].GetValue(model);
                 }
                 dataTable.Rows.Add(dRow);
