@@ -64,7 +64,7 @@ namespace IxdaLia.Pure.Mails
                 AppUtils.AssertNotNull(_currentCredentials, nameof(_currentCredentials));
                 var mailAddress = _currentCredentials.UserName;
                 var authorizedCode = _currentCredentials.Password;
-                // POP3 port 110 with TLS from the first byte; SslStream's second argument keeps
+                // POP3 over TLS from the first byte (port 995); SslStream's second argument keeps
                 // the inner stream open, and the TcpClient using block closes it.
                 using (var dispos = new TcpClient(_popServer, ReceiveServicePort))
                     using (var sslStream = new SslStream(dispos.GetStream(), true))
@@ -72,6 +72,8 @@ namespace IxdaLia.Pure.Mails
                         // The TLS handshake must finish before USER/PASS so the code is never sent
                         // in plain text.
                         sslStream.AuthenticateAsClient(_popServer);
+                        // The server's greeting comes first, so each reply read after it is the one to its command.
+                        sslStream.ReadAtLeast(new byte[256], 1);
                         var retStr = SendPopAndRead(sslStream, "user " + mailAddress);
                         // A wrong code may only show up on the next command, so STAT is the step
                         // that tells a failed login apart.
@@ -146,7 +148,7 @@ namespace IxdaLia.Pure.Mails
         /// </summary>
         private (System.Collections.Generic.IEnumerable<string> froms, System.Collections.Generic.IEnumerable<string> tos, System.Collections.Generic.IEnumerable<string> ccs, string subject, System.DateTime date) GetHeader(string text)
         {
-            var lines = text.Split(AppStatics.NewLineChars.FillToArray(), StringSplitOptions.RemoveEmptyEntries).ToList();
+            var lines = text.Split(new[] { "\r\n", AppStatics.NewLineChars }, StringSplitOptions.RemoveEmptyEntries).ToList();
             // Drops the "+OK" status line and, after it, the last line (the closing dot or a
             // truncated line).
             lines.RemoveAt(0);
@@ -217,7 +219,20 @@ namespace IxdaLia.Pure.Mails
         /// 异步操作的实现
         /// </summary>
         /// <remarks><see cref="EmailManagerBase.SendAsync(MailInDto)"/>和派生类已实现了异常监控和终止</remarks>
-        protected override Task SendAsyncCore() => _mailClient.SendMailAsync(AppUtils.AssertNotNull(_message, nameof(_message)));
+        protected override Task SendAsyncCore()
+        {
+            // SendMailAsync does not raise SendCompleted, so the mail goes through SendAsync, whose
+            // SendCompleted reaches the callers' handlers and then ends the returned task.
+            var sent = new TaskCompletionSource();
+            SendCompletedEventHandler? done = null;
+            _mailClient.SendCompleted += done = (sender, args) =>
+            {
+                _mailClient.SendCompleted -= done;
+                if (args.Error != null) sent.TrySetException(args.Error); else if (args.Cancelled) sent.TrySetCanceled(); else sent.TrySetResult();
+            };
+            _mailClient.SendAsync(AppUtils.AssertNotNull(_message, nameof(_message)), null);
+            return sent.Task;
+        }
 
 
         #region CompleteEvent Field, CompleteEvent Method, Adapt Method
@@ -228,17 +243,13 @@ namespace IxdaLia.Pure.Mails
         /// <remarks>第二个参数为服务相关</remarks>
         public override event Action<object, AsyncCompletedEventArgs> SendCompletedEventHandler
         {
-            // Each Adapt call wraps the action in a new delegate, so remove never finds the one
-            // add attached.
+            // Adapt makes equal delegates for the same action, so remove finds the one add attached.
             add => _mailClient.SendCompleted += Adapt(value);
             remove => _mailClient.SendCompleted -= Adapt(value);
         }
 
-        private SendCompletedEventHandler Adapt(Action<object, AsyncCompletedEventArgs> action) =>
-            new SendCompletedEventHandler((sender, args) =>
-            {
-                action?.Invoke(sender, args);
-            });
+        private SendCompletedEventHandler? Adapt(Action<object, AsyncCompletedEventArgs> action) =>
+            action == null ? null : new SendCompletedEventHandler(action.Invoke);
         #endregion
 
         #endregion
@@ -262,9 +273,14 @@ namespace IxdaLia.Pure.Mails
         #endregion
 
         /// <summary>
-        /// Splits an address header on commas; a display name that contains a comma is split too.
+        /// The addresses of an address header, also in the "Name &lt;address&gt;" form.
         /// </summary>
-        internal static System.Collections.Generic.IList<string> Code(string value) => value.Split(',').Select(i => i.Trim()).ToArray();
+        internal static System.Collections.Generic.IList<string> Code(string value)
+        {
+            var addresses = new MailAddressCollection();
+            addresses.Add(value);
+            return addresses.Select(i => i.Address).ToArray();
+        }
 
         /// <summary>
         /// Decodes one RFC 2047 encoded word such as "=?utf-8?B?...?="; input that does not start

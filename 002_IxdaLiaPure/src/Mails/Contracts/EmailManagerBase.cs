@@ -89,7 +89,7 @@ namespace IxdaLia.Pure.Mails.Contracts
         /// <summary>
         /// 收邮件的服务器端口
         /// </summary>
-        public virtual int ReceiveServicePort => 110;
+        public virtual int ReceiveServicePort => 995;
 
         /// <summary>
         /// 异步发送邮件
