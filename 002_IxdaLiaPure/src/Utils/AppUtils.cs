@@ -16,11 +16,11 @@ namespace IxdaLia.Pure.Utils
     public static class AppUtils
     {
         /// <exception cref="ArgumentNullException"></exception>
-        public static T AssertNotNull<T>([NotNull] this T? value, [System.Runtime.CompilerServices.CallerArgumentExpression(nameof(value))] string? name = null)
+        public static T AssertNotNull<T>([NotNull] this T? value, [CallerArgumentExpression(nameof(value))] string? name = null)
             => value ?? throw new ArgumentNullException(name);
 
         /// <exception cref="ArgumentNullException"></exception>
-        public static T AssertArgumentNotNull<T>([NotNull] this T? value, [System.Runtime.CompilerServices.CallerArgumentExpression(nameof(value))] string? name = null)
+        public static T AssertArgumentNotNull<T>([NotNull] this T? value, [CallerArgumentExpression(nameof(value))] string? name = null)
             => value ?? throw new ArgumentNullException(name);
 
         /// <exception cref="AssertionException"></exception>
