@@ -93,6 +93,14 @@ namespace IxdaLia.Tests
         }
 
         [Fact]
+        public async Task Get_UrlEncodesQueryKeysAndValues()
+        {
+            using var client = Client();
+            var echo = await client.GetAsync<Echo>(new Dictionary<string, string> { ["lang"] = "C++", ["q"] = "Tom & Jerry", ["a#"] = "1" }, "e");
+            Assert.Equal("/api/e?lang=C%2B%2B&q=Tom+%26+Jerry&a%23=1", echo.Url);
+        }
+
+        [Fact]
         public async Task PostPutDelete_SendJsonAndMethods()
         {
             using var client = Client();

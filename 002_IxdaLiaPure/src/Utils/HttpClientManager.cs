@@ -423,9 +423,8 @@ namespace IxdaLia.Pure.Utils
         {
             if (parameters != null)
             {
-                // Keys and values are joined without URL encoding, so values containing & or =
-                // change the query.
-                string prm = StringExtensions.Join("&", parameters.Select(o => o.Key + '=' + o.Value));
+                // Keys and values are URL-encoded, as the form posts are.
+                string prm = StringExtensions.Join("&", parameters.Select(o => WebUtility.UrlEncode(o.Key) + '=' + WebUtility.UrlEncode(o.Value)));
                 // A null parameters map gives no query string, but an empty map still appends a
                 // trailing "?".
                 api = this.ConcatURL(api) + '?' + prm;
