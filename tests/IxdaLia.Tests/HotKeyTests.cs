@@ -69,6 +69,24 @@ namespace IxdaLia.Tests
         }
 
         [Fact]
+        public void RefusedChange_KeepsTheEarlierRegistration()
+        {
+            using var manager = new GlobalHotKeyManager(new IntPtr(4));
+            manager.TryRegister("g");
+            var group = manager["g"];
+            group.TryRegister("save", CustomKeys.S, Control | Alt, true);
+            group.TryRegister("print", CustomKeys.P, Control | Alt, true);
+            var save = group.First();
+            var code = ((IGlobalHotKey)save).Code;
+            save.SelectedKey = CustomKeys.P;
+            Assert.NotEmpty(manager.Submit());
+            save.GoBack();
+            Assert.True(save.Submit() && save.IsUsable);
+            Assert.Equal(code, ((IGlobalHotKey)save).Code);
+            Assert.False(group.TryRegister("clash", CustomKeys.S, Control | Alt, true));
+        }
+
+        [Fact]
         public void ConfigFileManager_WritesGroupOnSaveAndReadsItBack()
         {
             var path = Path.Combine(AppStatics.ExeDirectory, HotKeyConfig.Name);

@@ -114,12 +114,15 @@ namespace IxdaLia.Pure.Utils.HotKey.Global
         public int Code { get; private set; } = Interlocked.Increment(ref _lastCode);
 
         /// <summary>
-        /// 以<see cref="Code"/>向窗口注册当前的组合键；同一Code上的旧组合键先被注销，因为系统会将其与新组合键一同保留。
+        /// 以新的Code向窗口注册当前的组合键，成功后才注销旧组合键，因此被拒绝时旧组合键仍然有效，<see cref="Code"/>始终对应生效的注册。
         /// </summary>
         protected override bool TryRegisterInternal()
         {
+            var code = Interlocked.Increment(ref _lastCode);
+            if (!RegisterHotKey(_hwnd, code, ModifierKey, SelectedKey)) return false;
             TryUnRegisterInternal();
-            return _registered = RegisterHotKey(_hwnd, Code, ModifierKey, SelectedKey);
+            Code = code;
+            return _registered = true;
         }
 
         /// <summary>
