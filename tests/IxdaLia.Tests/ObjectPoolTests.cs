@@ -12,6 +12,8 @@ namespace IxdaLia.Tests
         {
             public Item() { }
             public Item(uint periodSecond) : base(periodSecond) { }
+            public int CleanUps;
+            protected override void DisposeCore() { CleanUps++; base.DisposeCore(); }
         }
 
         private sealed class Policy : AbstractPooledObjectPolicy<Item>
@@ -52,6 +54,7 @@ namespace IxdaLia.Tests
             c.Dispose();
             Assert.True(a.CanRecycle && b.CanRecycle);
             Assert.False(c.CanRecycle);
+            Assert.Equal((1, true), (c.CleanUps, c.IsDisposed));
             Assert.Equal(1, pool.Count);
 
             Assert.Same(a, pool.OfferObject());

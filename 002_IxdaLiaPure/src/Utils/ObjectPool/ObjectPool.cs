@@ -167,14 +167,13 @@ namespace IxdaLia.Pure.Utils.ObjectPool
                     break;
                 }
                 // Reserves a count slot first. When the fast slot and the queue would hold more than
-                // Capacity the object is disposed unlinked and the reservation is undone, yet true
-                // is still returned. E.g. with Capacity 8, the fast slot and 7 queued, the next
-                // return is disposed.
+                // Capacity the reservation is undone and false is returned, so the object drops its
+                // link and its own Dispose finishes (its clean-up runs once). E.g. with Capacity 8,
+                // the fast slot and 7 queued, the next return is refused.
                 if (Interlocked.Increment(ref _count) >= Capacity)
                 {
-                    obj.DisConnAndDispose();
                     Interlocked.Decrement(ref _count);
-                    break;
+                    return false;
                 }
                 _buffer!.Enqueue((T)obj.Recycle());
                 RefreshState();
