@@ -174,6 +174,8 @@ namespace IxdaLia.Tests
             Assert.Equal((5, 7, "d"), ((int)m.O!, m.N, m.S));
             m = typeof(Made).CreateWithExpression<Made>("a", 2);
             Assert.Equal(("a", 2, "d"), ((string)m.O!, m.N, m.S));
+            m = typeof(Made).CreateWithExpression<Made>("a", 2, null);
+            Assert.Equal(("a", 2, null), ((string)m.O!, m.N, m.S));
             m = typeof(Made).CreateWithReflect<Made>("a", 2, "s");
             Assert.Equal(("a", 2, "s"), ((string)m.O!, m.N, m.S));
             Assert.Throws<AssertionException>(() => typeof(Made).CreateWithExpression<object>());

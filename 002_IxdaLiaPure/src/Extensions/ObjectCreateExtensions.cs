@@ -38,7 +38,8 @@ namespace IxdaLia.Pure.Extensions
             AppUtils.Assert(typeof(T) == type, $"{type.FullName}应该和{typeof(T).FullName}一致");
 
             // A null argument is typed as object. An exact GetConstructor lookup then only
-            // succeeds if that position takes object; otherwise the loose search below is used.
+            // succeeds if that position takes object; otherwise the loose search below, where a
+            // null argument fits any parameter, is used.
             var argTypes = args.Select(a => a?.GetType()??typeof(object)).ToArray();
 
 
@@ -48,7 +49,7 @@ namespace IxdaLia.Pure.Extensions
             // An exact signature match is tried first. The assignability search runs only when
             // that fails and throws MissingMethodException if nothing fits.
             var ctor = type.GetConstructor(argTypes) ??
-                       DynamicInvokeGetConstructor<T>(type, argTypes);
+                       DynamicInvokeGetConstructor<T>(type, args.Select(a => a?.GetType()).ToArray()!);
 
             // 参数 (object[] args)
             var args_ = Expression.Parameter(typeof(object[]), "args");
@@ -70,8 +71,7 @@ namespace IxdaLia.Pure.Extensions
                 var indexConstant = Expression.Constant(i);
                 var paramExpression = Expression.ArrayIndex(args_, indexConstant);
 
-                // A null in a value-type slot becomes default(T) instead of failing on unboxing. A
-                // null argument never reaches this branch, because its type was taken as object.
+                // A null in a value-type slot becomes default(T) instead of failing on unboxing.
                 if (paramType.IsValueType)// 值类型
                 {
                     // val != null ? (int)val : default(int)
@@ -138,8 +138,8 @@ namespace IxdaLia.Pure.Extensions
                 for (var j = 0; j < argTypes.Length; j++)
                 {
                     // Arguments are matched by position only, each by assignability to the
-                    // parameter type.
-                    if (!parameterInfos_[j].ParameterType.IsAssignableFrom(argTypes[j])) // 参数不匹配
+                    // parameter type; a null argument (null type) fits any parameter.
+                    if (argTypes[j] != null && !parameterInfos_[j].ParameterType.IsAssignableFrom(argTypes[j])) // 参数不匹配
                     {
                         matched = false;
                         break;
