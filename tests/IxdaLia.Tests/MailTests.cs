@@ -94,6 +94,28 @@ namespace IxdaLia.Tests
             Assert.InRange(mails[1].SendTime, DateTime.Now.AddMinutes(-5), DateTime.Now.AddMinutes(5));
         }
 
+        [Theory, InlineData(true), InlineData(false)]
+        public async Task Read_ManyMails_FoldedHeadersAndEncodedWords_ComeBackWhole(bool is163)
+        {
+            string[] to = ["first_reader_box@163.com", "second_reader_box@163.com", "31234567@qq.com", "41234567@qq.com"];
+            using var server = new StubMailServer(to.ToDictionary(a => a, a => "c"), trust: true);
+            var user = is163 ? to[0] : to[2];
+            using EmailManagerBase manager = is163 ? new Local163(server, user, "c") : new LocalQQ(server, user, "c");
+            var errors = Errors(manager);
+            for (int i = 0; i < 29; i++) await manager.SendAsync(user, "m" + i, "b", false);
+            var subject = "这是一封主题很长的中文邮件，用来检查折叠后的标题行是否完整";
+            await manager.SendAsync(to, subject, "b", false);
+
+            var result = await manager.GetMailMessageAsync();
+
+            Assert.True(result.IsSucceed, result.ErrorMessage);
+            Assert.Empty(errors);
+            var mails = result.PopMails.ToArray();
+            Assert.Equal(30, mails.Length);
+            Assert.Equal((subject, string.Join(",", to)), (mails[0].Subject, mails[0].To));
+            Assert.Equal("m0", mails[29].Subject);
+        }
+
         [Fact]
         public async Task Failures_ComeBackThroughOnException()
         {

@@ -9,6 +9,7 @@ using System.Net.Mail;
 using System.Net.Security;
 using System.Net.Sockets;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 
 namespace IxdaLia.Pure.Mails
@@ -95,8 +96,8 @@ namespace IxdaLia.Pure.Mails
                         for (int i = lst.Count - 1; i >= 0; i--)
                         {
                             var retIdStr = lst[i].Split(' ');
-                            // TOP n 1 fetches the headers plus one body line with a single read of
-                            // up to 4096 bytes; longer headers are cut off.
+                            // TOP n 1 fetches the headers plus one body line, read up to the
+                            // closing "." line in reads of up to 4096 bytes.
                             var cMailStr = GetContent(sslStream, "top " + retIdStr[0] + " 1", 4096);
                             var (froms, tos, ccs, subject, date) = GetHeader(cMailStr);
                             // Only headers are read, so the body is a fixed placeholder text and
@@ -133,10 +134,19 @@ namespace IxdaLia.Pure.Mails
             byte[] buf = Encoding.ASCII.GetBytes(text); // to byte array
             sslStream.Write(buf, 0, buf.Length);
             byte[] reader = new byte[byteLen];
-            // One Read call returns whatever has arrived, at most byteLen bytes; a longer reply is
-            // split and the rest is left in the stream for the next command.
-            int retLen = sslStream.Read(reader, 0, reader.Length);
-            string ret = Encoding.UTF8.GetString(reader, 0, retLen);
+            // Reads of at most byteLen bytes go on up to the end of the reply's line; a multi-line
+            // reply (LIST without an argument, TOP) goes on up to its closing "." line, unless it is "-ERR".
+            var multiLine = text.StartsWith("top ", StringComparison.OrdinalIgnoreCase) || text.Trim().Equals("list", StringComparison.OrdinalIgnoreCase);
+            var received = new System.IO.MemoryStream();
+            string ret;
+            int retLen;
+            do
+            {
+                retLen = sslStream.Read(reader, 0, reader.Length);
+                received.Write(reader, 0, retLen);
+                ret = Encoding.UTF8.GetString(received.GetBuffer(), 0, (int)received.Length);
+            }
+            while (retLen > 0 && (!ret.EndsWith("\r\n") || multiLine && !ret.StartsWith("-ERR") && !ret.EndsWith("\r\n.\r\n")));
             // POP3 marks failure with a "-ERR" prefix, which is turned into an exception here.
             if (ret.StartsWith("-ERR")) throw new Exception("读取错误:" + ret);
             return ret;
@@ -148,9 +158,10 @@ namespace IxdaLia.Pure.Mails
         /// </summary>
         private (System.Collections.Generic.IEnumerable<string> froms, System.Collections.Generic.IEnumerable<string> tos, System.Collections.Generic.IEnumerable<string> ccs, string subject, System.DateTime date) GetHeader(string text)
         {
-            var lines = text.Split(new[] { "\r\n", AppStatics.NewLineChars }, StringSplitOptions.RemoveEmptyEntries).ToList();
-            // Drops the "+OK" status line and, after it, the last line (the closing dot or a
-            // truncated line).
+            // A line that starts with a space or a tab continues the header above it, so it is
+            // joined to that header first.
+            var lines = text.Replace("\r\n ", " ").Replace("\r\n\t", "\t").Split(new[] { "\r\n", AppStatics.NewLineChars }, StringSplitOptions.RemoveEmptyEntries).ToList();
+            // Drops the "+OK" status line and, after it, the last line (the closing dot).
             lines.RemoveAt(0);
             lines.RemoveAt(lines.Count - 1);
             var date = default(DateTime);
@@ -161,8 +172,6 @@ namespace IxdaLia.Pure.Mails
             // Starts at 1, so the first remaining header line is never checked.
             for (int i = 1; i < lines.Count; i++)
             {
-                // Folded headers that continue on the next line are not joined, so only the first
-                // line of each value is read.
                 if (lines[i].StartsWith("Date: "))
                     date = DateTime.Parse(lines[i].Substring("Date: ".Length));
                 else if (lines[i].StartsWith("From: "))
@@ -283,10 +292,16 @@ namespace IxdaLia.Pure.Mails
         }
 
         /// <summary>
-        /// Decodes one RFC 2047 encoded word such as "=?utf-8?B?...?="; input that does not start
-        /// with "=?" is returned unchanged.
+        /// Decodes each RFC 2047 encoded word such as "=?utf-8?B?...?=" on its own (B or Q, in
+        /// either case); the white space between two encoded words is dropped, other text is kept.
         /// </summary>
-        internal static string Decode(string value)
+        internal static string Decode(string value) =>
+            Regex.Replace(Regex.Replace(value, @"(?<=\?=)\s+(?==\?)", string.Empty), @"=\?[^?\s]+\?[BbQq]\?[^?\s]*\?=", m => DecodeWord(m.Value));
+
+        /// <summary>
+        /// Decodes one RFC 2047 encoded word; input that does not start with "=?" is returned unchanged.
+        /// </summary>
+        private static string DecodeWord(string value)
         {
             var encoding1 = @"utf-8";
             // Only a value that starts with "=?" is treated as encoded.
@@ -303,10 +318,14 @@ namespace IxdaLia.Pure.Mails
                     tempValue = "?b?";
                     encoding1 = GetStr(value, "=?", tempValue);
                 }
-                // A lower-case "?q?" is not matched, so such a value is returned unchanged.
                 if (value.Contains("?Q?"))
                 {
                     tempValue = "?Q?";
+                    encoding1 = GetStr(value, "=?", tempValue);
+                }
+                if (value.Contains("?q?"))
+                {
+                    tempValue = "?q?";
                     encoding1 = GetStr(value, "=?", tempValue);
                 }
 
@@ -319,8 +338,7 @@ namespace IxdaLia.Pure.Mails
                     {
                         lastValue = value.Substring(lastLind + 2);
                     }
-                    // Takes the text between the marker and the last "?=", so several encoded
-                    // words end up joined as one payload.
+                    // Takes the text between the marker and the word's closing "?=".
                     string out1 = GetStr(value, tempValue, "?=");
 
                     if (tempValue.ToLower().Contains("b"))
