@@ -70,7 +70,7 @@ namespace OpenClawInstaller.Contracts.New
         /// 已有配置的情况下，直接等待启动成功
         /// </summary>
         [Description("已有配置的情况下，直接等待启动成功")]
-        WaittingStart = 7,
+        WaittingStart = 11,
 
         /// <summary>
         /// 启动完成
