@@ -419,8 +419,8 @@ namespace IxdaLia.Wpf.Atom.Utils
         /// <param name="action"></param>
         public static void AddGloablExceptionHandler(Action<Exception>? action = null)
         {
-            // Handled is never set, so WPF still treats dispatcher exceptions as unhandled after
-            // the message. Each call adds another set of handlers.
+            // Handled is set after the message, so WPF keeps running after dispatcher exceptions.
+            // Each call adds another set of handlers.
             Application.Current.DispatcherUnhandledException += HandleApp;
             AppDomain.CurrentDomain.UnhandledException += HandleCurrentDomain;
             // On exit, all three subscriptions are removed again.
@@ -454,6 +454,7 @@ namespace IxdaLia.Wpf.Atom.Utils
 
                 var msg = "App出现异常:" + AppStatics.NewLineChars + AppStatics.NewLineChars.Join(message);
                 MessageBox.Show(msg);
+                e.Handled = true;
             }
         }
 

@@ -1,5 +1,6 @@
 using IxdaLia.Pure.Contracts;
 using IxdaLia.Pure.Utils.Logs;
+using IxdaLia.Wpf.Atom.Utils;
 using OpenClawInstaller.Contracts;
 using OpenClawInstaller.Deploy.Contracts;
 using OpenClawInstaller.Deploy.Installers;
@@ -32,6 +33,8 @@ namespace OpenClawInstaller
             base.OnStartup(e);
             var container = ContainerLocator.Current;
             container.RegisterInstance<ILogger>(new FileBufferedLogger("OpenClawInstaller"));
+            // 未处理的异常（如无网络时验证ApiKey）写入日志并提示，程序继续运行
+            WpfAtomUtils.AddGloablExceptionHandler(ex => container.Resolve<ILogger>().Error(ex, "未处理的异常"));
             container.RegisterInstance<IConfigManager>(new AppConfigManager());
             container.RegisterSingleton<IEventAggregator, EventAggregator>();
             container.RegisterSingleton<IDialogService, DialogService>();
