@@ -31,6 +31,11 @@ namespace OpenClawInstaller.ViewModels
                 {
                     if (r.Result == ButtonResult.OK)
                     {
+                        // Only an accepted notice saves NotDisturb, written when SetConfig is raised.
+                        if (_notDisturb)
+                        {
+                            configManager.SetConfig += c => c.WriteConfigNode(true, "NotDisturb");
+                        }
                         // StartQwenFree is registered as the IStart singleton before closing with
                         // OK, so code resolving IStart after an OK result gets the free starter.
                         ContainerLocator.Current.RegisterSingleton<IStart, StartQwenFree>();
@@ -48,16 +53,20 @@ namespace OpenClawInstaller.ViewModels
             });
             NotDisturbCommand = new DelegateCommand(() =>
             {
-                 // NotDisturb is not written here. A handler is added to SetConfig and writes it
-                 // whenever configManager raises that event, and each click adds another handler.
+                 // NotDisturb is not written here, only marked; declining the notice leaves it unsaved.
                  // The free-model flow then runs as for UseFreeModelCommand.
-                 configManager.SetConfig += c => c.WriteConfigNode(true, "NotDisturb");
+                 _notDisturb = true;
                 UseFreeModelCommand.Execute(null);
             });
         }
 
         public ICommand UseFreeModelCommand { get; private set; }
         public ICommand GoToConfigFeeModelCommand { get; private set; }
+
+        /// <summary>
+        /// Set by NotDisturbCommand; NotDisturb is saved only if the risk notice is then accepted.
+        /// </summary>
+        private bool _notDisturb;
 
         public ICommand NotDisturbCommand { get; private set; }
 
