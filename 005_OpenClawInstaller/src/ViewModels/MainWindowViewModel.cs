@@ -7,6 +7,7 @@ using OpenClawInstaller.Deploy.Contracts;
 using OpenClawInstaller.Deploy.Starters.Frees;
 using OpenClawInstaller.Events;
 using OpenClawInstaller.Models;
+using OpenClawInstaller.Utils;
 using OpenClawInstaller.Views;
 using Prism.Commands;
 using Prism.Events;
@@ -52,9 +53,14 @@ namespace OpenClawInstaller.ViewModels
                 () => Status is EnumNewStatus.ReadyToInstall or EnumNewStatus.InstallFailed or EnumNewStatus.LunchFailed)
                 .ObservesProperty(() => Status);
             HelpCommand = new DelegateCommand(() => ShowDialog("HelpCenterView"));
+            ConfigModelCommand = new DelegateCommand(async () => await ConfigModelAndStartAsync(),
+                () => Status is EnumNewStatus.Started or EnumNewStatus.LunchFailed)
+                .ObservesProperty(() => Status);
         }
 
         public ICommand InstallCommand { get; }
+
+        public ICommand ConfigModelCommand { get; }
 
         public ICommand HelpCommand { get; }
 
@@ -123,18 +129,7 @@ namespace OpenClawInstaller.ViewModels
                     Status = EnumNewStatus.ReadyToInstall;
                     return;
                 }
-                _start = start;
-                Message = "正在启动OpenClaw...";
-                var startResult = await start.StartOpenClawAsync(overwriteConfig);
-                if (!startResult.Success)
-                {
-                    Message = startResult.Error;
-                    Status = EnumNewStatus.LunchFailed;
-                    return;
-                }
-                Message = null;
-                Status = EnumNewStatus.Started;
-                MainContent = new LaunchedView();
+                await StartAsync(start, overwriteConfig);
             }
             catch (Exception ex)
             {
@@ -142,6 +137,50 @@ namespace OpenClawInstaller.ViewModels
                 Message = ex.Message;
                 Status = Status == EnumNewStatus.Installing ? EnumNewStatus.InstallFailed : EnumNewStatus.LunchFailed;
             }
+        }
+
+        /// <summary>
+        /// 重新设置大模型：确定后停止正在运行的网关，按首次配置的方式用保存的模型启动；取消时不做任何改变
+        /// </summary>
+        private async Task ConfigModelAndStartAsync()
+        {
+            if (ShowDialog("ConfigModelView") != ButtonResult.OK)
+            {
+                return;
+            }
+            try
+            {
+                // 不释放_start：它会一并释放共用的网关启动器与日志记录器，之后无法再启动；这里只停止网关
+                MyAppUtils.TryKillBackProcess(_logger);
+                MainContent = null;
+                Status = EnumNewStatus.WaitToUse;
+                await StartAsync(ConfigSavedSelfFee(), true);
+            }
+            catch (Exception ex)
+            {
+                _logger.Error(ex, "启动失败");
+                Message = ex.Message;
+                Status = EnumNewStatus.LunchFailed;
+            }
+        }
+
+        /// <summary>
+        /// 用选定的启动方式启动OpenClaw，成功后在主内容区显示网关页面，失败时显示错误
+        /// </summary>
+        private async Task StartAsync(IStart start, bool overwriteConfig)
+        {
+            _start = start;
+            Message = "正在启动OpenClaw...";
+            var startResult = await start.StartOpenClawAsync(overwriteConfig);
+            if (!startResult.Success)
+            {
+                Message = startResult.Error;
+                Status = EnumNewStatus.LunchFailed;
+                return;
+            }
+            Message = null;
+            Status = EnumNewStatus.Started;
+            MainContent = new LaunchedView();
         }
 
         /// <summary>
