@@ -174,21 +174,26 @@ namespace IxdaLia.Wpf.Atom.Utils
         /// 提交操作到SyncCtx
         /// </summary>
         /// <param name="action"></param>
-        public static void SyncCtxPost(SendOrPostCallback action, object? state) => SynchronizationContext.Current.Post(action, state);
+        public static void SyncCtxPost(SendOrPostCallback action, object? state) => SyncCtx.Post(action, state);
         /// <summary>
         /// 提交操作到SyncCtx
         /// </summary>
         /// <param name="action"></param>
         public static void SyncCtxSend(SendOrPostCallback action, object? state)
         {
-            // Send goes to the calling thread's current SynchronizationContext, not to the
-            // dispatcher's.
+            // Send goes to the calling thread's current SynchronizationContext, or to the
+            // dispatcher's when that thread has none (a worker thread).
             if (Application.Current?.Dispatcher?.CheckAccess() != true)
             {
-                SynchronizationContext.Current.Send(action, state);
+                SyncCtx.Send(action, state);
             }
             else action?.Invoke(state);
         }
+
+        /// <summary>
+        /// The calling thread's SynchronizationContext, else the UI dispatcher's.
+        /// </summary>
+        private static SynchronizationContext SyncCtx => SynchronizationContext.Current ?? new DispatcherSynchronizationContext(Application.Current.Dispatcher);
 
         /// <summary>
         /// CanExecute handler that keeps a command always enabled. Handled stops the query from
