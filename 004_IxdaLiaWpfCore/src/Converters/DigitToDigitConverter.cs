@@ -18,8 +18,8 @@ public class DigitToDigitConverter : IValueConverter
             var str = value.ToString();
             if (!string.IsNullOrEmpty(str))
             {
-                // Types are matched by full name, so a nullable target such as int? matches none
-                // of them.
+                // A nullable target such as int? is matched by its underlying type.
+                targetType = Nullable.GetUnderlyingType(targetType) ?? targetType;
                 if (targetType.FullName == typeof(ushort).FullName)
                 {
                     return ushort.Parse(str);
@@ -57,6 +57,7 @@ public class DigitToDigitConverter : IValueConverter
             var str = value.ToString();
             if (!string.IsNullOrEmpty(str))
             {
+                targetType = Nullable.GetUnderlyingType(targetType) ?? targetType;
                 if (targetType.FullName == typeof(ushort).FullName)
                 {
                     return ushort.Parse(str);

@@ -25,6 +25,8 @@ public class DigitToStringConverter : IValueConverter
             var str = value.ToString();
             if(!string.IsNullOrEmpty(str))
             {
+                // A nullable source such as int? is matched by its underlying type.
+                targetType = Nullable.GetUnderlyingType(targetType) ?? targetType;
                 if (targetType.FullName == typeof(ushort).FullName)
                 {
                     return ushort.Parse(str);
@@ -49,7 +51,7 @@ public class DigitToStringConverter : IValueConverter
                 throw new NotImplementedException();
             }
 		}
-		// Null or empty text gives an int 0 whatever the source type is.
-		return 0;
+		// Null or empty text gives the source type's default (0, or null for a nullable source).
+		return targetType.IsValueType ? Activator.CreateInstance(targetType)! : 0;
 	}
 }
