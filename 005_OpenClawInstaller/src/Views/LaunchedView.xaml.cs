@@ -70,6 +70,8 @@ namespace OpenClawInstaller.Views
 
                 // This port is kept when the file is absent or gateway.port is missing or null.
                 var port = 51739;
+                // The gateway's access token is the one its own config holds (gateway.auth.token).
+                string token = null;
 
                 string openclawConfigPath = System.IO.Path.Combine(AppConstants.GetDefaultConfigDir(), "openclaw.json");
                 if (openclawConfigPath.IsFileExists())
@@ -80,10 +82,11 @@ namespace OpenClawInstaller.Views
                     var portValue = jsonObject["gateway"]?["port"];
                     if (portValue != null && portValue.Type != JTokenType.Null)
                         port = portValue.Value<int>();
+                    token = jsonObject["gateway"]?["auth"]?["token"]?.ToString();
                 }
 
                 // 4. 导航到目标URL
-                this.webView2.Source = new Uri($"http://127.0.0.1:{port}?token=123456");
+                this.webView2.Source = new Uri($"http://127.0.0.1:{port}?token={Uri.EscapeDataString(token ?? "")}");
 
                 // 5. 设置资源权限（可选）
                 this.webView2.CoreWebView2.Settings.IsWebMessageEnabled = true;
