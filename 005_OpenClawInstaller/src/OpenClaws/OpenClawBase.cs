@@ -106,8 +106,16 @@ namespace OpenClawInstaller.OpenClaws
             // 第二步：通过MSI安装Node.js (静默安装)
             Info($"步骤 1.2.2: 安装Node.js...");
             var result = await IxdaLia.Pure.Utils.AppUtils.ExecuteShellCommandAsync($"msiexec /i \"{installerPath}\" INSTALLDIR=\"{targetDir}\" /qn");
+            if (!result.IsSuccess)
+            {
+                // 安装失败时删除安装程序（可能已损坏），下次重新下载
+                try { File.Delete(installerPath); } catch { }
+                _logger.Error($"❌ Node.js安装失败({result.ExitCode}): {result.Error}");
+                return false;
+            }
+            // 安装完成后最多等待60秒，直到node可用
             bool shouleWait = true;
-            while (shouleWait)
+            for (int i = 0; shouleWait && i < 60; i++)
             {
                 CommandResult nodeResult = await RunCommandAsync("node", "-v", showOutput: true, showWindow: false);
                 if (nodeResult.Output.StartsWithIgnoreCase("v", StringComparison.CurrentCultureIgnoreCase))
@@ -120,7 +128,7 @@ namespace OpenClawInstaller.OpenClaws
                 }
                 await Task.Delay(1000);
             }
-            return true;
+            return !shouleWait;
         }
 
         protected async Task<CommandResult> RunCommandAsync(string command, string arguments, bool showOutput = true, int timeout = 0, bool showWindow = false)
