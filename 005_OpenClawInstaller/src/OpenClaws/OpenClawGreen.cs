@@ -59,7 +59,10 @@ namespace OpenClawInstaller.OpenClaws
                     _eventAggregator.GetEvent<InstallActionChangedEvent>().Publish("正在下载需要的部署包");
                     MyAppUtils.TrackAction("Download_OpenClaw_Zip", "下载OpenClaw部署包");
                     Info("开始下载OpenClaw环境包: " + envZipUrl);
-                    await MyAppUtils.DownloadToAsync(envZipUrl, tempZipPath);
+                    if (!await MyAppUtils.DownloadToAsync(envZipUrl, tempZipPath))
+                    {
+                        throw new Exception("部署包下载失败");
+                    }
                     Info("下载完成，开始解压...");
                     if (dataFilePath.IsFileExists())
                     {
@@ -90,6 +93,11 @@ namespace OpenClawInstaller.OpenClaws
                 _logger.Error("下载或解压失败: " + ex.Message);
                 try
                 {
+                    // 损坏的部署包不留在临时目录，下次重新下载
+                    if (tempZipPath.IsFileExists())
+                    {
+                        File.Delete(tempZipPath);
+                    }
                     if (targetDirPath.IsDirectoryExists())
                     {
                         Directory.Delete(targetDirPath, true);
