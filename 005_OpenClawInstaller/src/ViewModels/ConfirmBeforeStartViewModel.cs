@@ -31,10 +31,12 @@ namespace OpenClawInstaller.ViewModels
                 {
                     if (r.Result == ButtonResult.OK)
                     {
-                        // Only an accepted notice saves NotDisturb, written when SetConfig is raised.
+                        // Only an accepted notice saves NotDisturb, written when SetConfig is raised;
+                        // the handler is hooked once however often the dialog is accepted.
                         if (_notDisturb)
                         {
-                            configManager.SetConfig += c => c.WriteConfigNode(true, "NotDisturb");
+                            configManager.SetConfig -= WriteNotDisturb;
+                            configManager.SetConfig += WriteNotDisturb;
                         }
                         // StartQwenFree is registered as the IStart singleton before closing with
                         // OK, so code resolving IStart after an OK result gets the free starter.
@@ -69,6 +71,8 @@ namespace OpenClawInstaller.ViewModels
         private bool _notDisturb;
 
         public ICommand NotDisturbCommand { get; private set; }
+
+        private static void WriteNotDisturb(IConfigManager configManager) => configManager.WriteConfigNode(true, "NotDisturb");
 
         public string Title => "标题";
 

@@ -5,6 +5,7 @@ using OpenClawInstaller.Deploy.Contracts;
 using OpenClawInstaller.OpenClaws;
 using OpenClawInstaller.Views;
 using OpenClawInstaller.Views.Windows;
+using System.IO;
 using System.Threading.Tasks;
 
 namespace OpenClawInstaller.Deploy.Starters.Fees
@@ -18,7 +19,11 @@ namespace OpenClawInstaller.Deploy.Starters.Fees
         public override Task<CommandResult> StartOpenClawAsyncCore(bool overwriteConfig)
         {
             TrackLaunch("LoadFeeDefaultConfig");
-            TryLoadDefaultConfig(overwriteConfig);
+            // False without an exception only keeps a config that is already there.
+            if (!TryLoadDefaultConfig(overwriteConfig) && (overwriteConfig || !File.Exists(_configTargetPath)))
+            {
+                return Task.FromResult(CommandResult.GetFailed("加载默认配置文件失败"));
+            }
             return Task.FromResult(CommandResult.GetSuccess());
         }
     }
