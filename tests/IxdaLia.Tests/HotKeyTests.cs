@@ -47,6 +47,24 @@ namespace IxdaLia.Tests
         }
 
         [Fact]
+        public void Batches_AnnounceEachNewItemOnce()
+        {
+            using var manager = new GlobalHotKeyManager(new IntPtr(5));
+            var added = new List<object>();
+            manager.CollectionChanged += (_, e) => added.AddRange(e.NewItems!.Cast<object>());
+            var (x, y) = (new GlobalHotKeyGroup(new IntPtr(5), "x"), new GlobalHotKeyGroup(new IntPtr(5), "y"));
+            Assert.Empty(manager.TryRegisterRange([x, y]));
+            Assert.Equal([x, y], added);
+
+            added.Clear();
+            x.CollectionChanged += (_, e) => added.AddRange(e.NewItems!.Cast<object>());
+            x.TryRegister("a", CustomKeys.A, Alt | Shift, true);
+            var b = new GlobalHotKey(new IntPtr(5), "b", CustomKeys.B, Alt | Shift);
+            Assert.Empty(x.TryRegisterBatch([new GlobalHotKey(new IntPtr(5), "a", CustomKeys.A, Alt | Shift), b]));
+            Assert.Equal([x.First(), b], added);
+        }
+
+        [Fact]
         public void GoBackRestoresLastSubmitted_ResetRestoresDefaults()
         {
             using var manager = new GlobalHotKeyManager(new IntPtr(2));

@@ -122,11 +122,8 @@ public abstract class HotKeyGroupBase<EK, MK> : NotifyBase, IHotKeyGroup<EK, MK>
                 failedItems.Add(item);
             }
         }
-        // items is enumerated again by Count and Except, so it should be a re-readable collection.
-        // The batch raises a single Add event carrying only the first item whose TryRegister
-        // returned true.
-        if (failedItems.Count < items.Count())
-            CollectionChanged?.Invoke(this, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, items.Except(failedItems).First()));
+        // Each newly added key has already been announced by TryRegister, once; a key already held
+        // is not announced again.
         return failedItems;
     }
 

@@ -81,22 +81,17 @@ public abstract class HotKeyManagerBase<EK, MK> : DisposableBase, IHotKeyManager
         List<IHotKeyGroup<EK, MK>> failedItems = [];
         foreach (var item in items)
         {
-            // No per-item event is raised here. Only one event is raised for the whole batch
-            // below.
+            // Each added group is announced on its own, before Submit, as TryRegister(group) does.
             if (!_groups.AddIfNotContainsKey(item.GroupName, () => item))
             {
                 failedItems.Add(item);
             }
             else
             {
+                CollectionChanged?.Invoke(this, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, item));
                 item.Submit();
             }
         }
-
-        // items is enumerated more than once, so it should be a re-readable collection. The single
-        // Add event carries only the first group that was added.
-        if (failedItems.Count < items.Count())
-            CollectionChanged?.Invoke(this, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, items.Except(failedItems).First()));
 
         return failedItems;
     }
