@@ -121,8 +121,8 @@ namespace IxdaLia.Tests
             Assert.Equal(("a=x+y&b=%26", "application/x-www-form-urlencoded", "c"), (dic.Body, dic.Headers["Content-Type"], dic.Headers["X-Call"]));
             var obj = Read(await client.PostDicObjAsync(new Dictionary<string, object> { ["n"] = 5, ["s"] = "t", ["z"] = null! }, "f"));
             Assert.Equal("n=5&s=t&z=", obj.Body);
-            var jpeg = Read(await new StreamReader(await client.PostDicWithStreamAsync(new Dictionary<string, string> { ["a"] = "1" }, "j")).ReadToEndAsync());
-            Assert.Equal(("a=1", "image/jpeg"), (jpeg.Body, jpeg.Headers["Content-Type"]));
+            var form = Read(await new StreamReader(await client.PostDicWithStreamAsync(new Dictionary<string, string> { ["a"] = "1" }, "j")).ReadToEndAsync());
+            Assert.Equal(("a=1", "application/x-www-form-urlencoded"), (form.Body, form.Headers["Content-Type"]));
             var bytes = Read(await new StreamReader(await client.PostByteAsync(Encoding.UTF8.GetBytes("raw"), "b")).ReadToEndAsync());
             Assert.Equal(("POST", "raw", "application/octet-stream"), (bytes.Method, bytes.Body, bytes.Headers["Content-Type"]));
             var multi = Read(await client.PostFormDataAsync(new[]

@@ -265,13 +265,13 @@ namespace IxdaLia.Pure.Utils
         }
 
         /// <summary>
-        /// The body is form-encoded but labelled image/jpeg; the response is returned as a stream.
+        /// The body is form-encoded and labelled so; the response is returned as a stream.
         /// </summary>
         public Task<Stream> PostDicWithStreamAsync(IDictionary<string, string> temp, string api, CancellationToken cancellationToken = new CancellationToken(), IDictionary<string, string> headers = null)
         {
             temp.AssertNotEmpty(nameof(temp));
             var content = new FormUrlEncodedContent(temp);
-            content.Headers.ContentType = new MediaTypeHeaderValue("image/jpeg");
+            content.Headers.ContentType = new MediaTypeHeaderValue("application/x-www-form-urlencoded");
             // Argument order selects the stream-returning PostAsync overload rather than the
             // string one.
             return this.PostAsync(content, api, cancellationToken, headers);
