@@ -36,7 +36,7 @@ namespace IxdaLia.Pure.Utils.Encrypts
         /// <returns>签名结果</returns>
         protected override string SignDataCore(string plainText)
         {
-            HMACSHA256 hmacSHA256 = new HMACSHA256(_key);
+            using HMACSHA256 hmacSHA256 = new HMACSHA256(_key);
             byte[] data = hmacSHA256.ComputeHash(GetBytes(plainText));
             StringBuilder sb = new StringBuilder();
             // Each byte of the 32-byte HMAC-SHA256 result becomes two uppercase hex digits, giving

@@ -2,6 +2,7 @@ using IxdaLia.Pure.BaseModels;
 using IxdaLia.Pure.Contracts;
 using System;
 using System.Collections.Concurrent;
+using System.Threading;
 
 namespace IxdaLia.Pure.Utils.Events;
 
@@ -17,7 +18,7 @@ public class CustomEventManager : DisposableBase, IEventManager
     /// <summary>
     /// 获取当前的事件管理器
     /// </summary>
-    public static IEventManager Current => _current ?? (_current = new CustomEventManager());
+    public static IEventManager Current => LazyInitializer.EnsureInitialized(ref _current, () => new CustomEventManager());
 
     Lazy<ConcurrentDictionary<Type, IEventMark>> _dictionary = new Lazy<ConcurrentDictionary<Type, IEventMark>>();
 
@@ -37,9 +38,11 @@ public class CustomEventManager : DisposableBase, IEventManager
         }
         else
         {
+            // Two first requests at once keep the instance stored first; the other is disposed.
             E newEvent = new();
-            _dictionary.Value[typeof(E)] = newEvent;
-            return newEvent;
+            var stored = _dictionary.Value.GetOrAdd(typeof(E), newEvent);
+            if (!ReferenceEquals(stored, newEvent)) newEvent.Dispose();
+            return (E)stored;
         }
     }
 

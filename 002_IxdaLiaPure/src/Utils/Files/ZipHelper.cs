@@ -44,7 +44,7 @@ public static class ZipHelper
         destinationZipFilePath.DeleteFileIfExistOr();
 
         IEnumerable<string> files = sourceDirectory.GetFiles(true);
-        // If there are no files or every file is empty, totalBytes is 0 and each report is NaN.
+        // If every file is empty, totalBytes is 0 and each file reports 100.
         double totalBytes = files.Sum(f => new FileInfo(f).Length);
         double processedBytes = 0;
 
@@ -64,7 +64,7 @@ public static class ZipHelper
                 processedBytes += fileStream.Length;
                 // A percentage from 0 to 100 is reported after each file. For example, 30 of 120
                 // bytes reports 25.
-                progress?.Report(processedBytes / totalBytes * 100);
+                progress?.Report(totalBytes > 0 ? processedBytes / totalBytes * 100 : 100);
             }
         }
     }

@@ -396,9 +396,8 @@ namespace IxdaLia.Pure.Utils.HotKey.Contracts
             => x!.Name.EqualsIgnoreCase(y!.Name, StringComparison.CurrentCultureIgnoreCase);
 
         /// <summary>
-        /// Hashes the name with its case intact while Equals ignores case, so names that differ
-        /// only in case can land in different hash buckets.
+        /// Hashes the name without regard to case, as Equals compares it.
         /// </summary>
-        public virtual int GetHashCode(IHotKey<EK, MK> obj) => obj.Name.GetHashCode();
+        public virtual int GetHashCode(IHotKey<EK, MK> obj) => StringComparer.CurrentCultureIgnoreCase.GetHashCode(obj.Name);
     }
 }
