@@ -17,6 +17,7 @@ namespace IxdaLia.Tests
             public int Id { get; set; }
             [Column("user_name")] public string? Name { get; set; }
             public double Score { get; set; }
+            public int? Age { get; set; }
             [NotFromTableColumn, NotToTableColumn] public string? Extra { get; set; }
         }
 
@@ -26,15 +27,16 @@ namespace IxdaLia.Tests
             table.Columns.Add("Id", typeof(int));
             table.Columns.Add("user_name", typeof(string));
             table.Columns.Add("Score", typeof(double));
+            table.Columns.Add("Age", typeof(int));
             table.Columns.Add("Extra", typeof(string));
-            table.Rows.Add(1, "ann", 5.5, "x");
-            table.Rows.Add(2, "bob", DBNull.Value, "y");
+            table.Rows.Add(1, "ann", 5.5, 7, "x");
+            table.Rows.Add(2, "bob", DBNull.Value, DBNull.Value, "y");
             return table;
         }
 
         private static void AssertRows(UserInfo[] rows)
         {
-            Assert.Equal(new[] { (1, "ann", 5.5), (2, "bob", 0d) }, rows.Select(r => (r.Id, r.Name!, r.Score)));
+            Assert.Equal(new[] { (1, "ann", 5.5, (int?)7), (2, "bob", 0d, null) }, rows.Select(r => (r.Id, r.Name!, r.Score, r.Age)));
             Assert.All(rows, r => Assert.Null(r.Extra));
         }
 
@@ -49,10 +51,10 @@ namespace IxdaLia.Tests
         [Fact]
         public void ToTableWritesMappedColumnsThatReadBack()
         {
-            var models = new[] { new UserInfo { Id = 1, Name = "ann", Score = 5.5, Extra = "x" }, new UserInfo { Id = 2, Name = "bob" } };
+            var models = new[] { new UserInfo { Id = 1, Name = "ann", Score = 5.5, Age = 7, Extra = "x" }, new UserInfo { Id = 2, Name = "bob" } };
             DataTable table = ModelHelper.ToTable(models);
             Assert.Equal("user_info", table.TableName);
-            Assert.Equal(new[] { "Id", "user_name", "Score" }, table.Columns.Cast<DataColumn>().Select(c => c.ColumnName));
+            Assert.Equal(new[] { "Id", "user_name", "Score", "Age" }, table.Columns.Cast<DataColumn>().Select(c => c.ColumnName));
             AssertRows(ModelHelper.ToModel<UserInfo>(table).ToArray());
         }
 

@@ -69,9 +69,8 @@ namespace IxdaLia.Pure.Utils
                         var val = dataReader[realColumnName];
                         if (val != DBNull.Value)
                         {
-                            // Convert.ChangeType throws for nullable property types and for values
-                            // that are not IConvertible.
-                            prop.SetValue(tempModel, Convert.ChangeType(val, prop.PropertyType));
+                            // A nullable property takes the value converted to its underlying type.
+                            prop.SetValue(tempModel, Convert.ChangeType(val, Nullable.GetUnderlyingType(prop.PropertyType) ?? prop.PropertyType));
                         }
                     }
                     yield return tempModel;
@@ -108,7 +107,7 @@ namespace IxdaLia.Pure.Utils
                         var val = row[realColumnName];
                         if (val != DBNull.Value)
                         {
-                            prop.SetValue(tempModel, Convert.ChangeType(val, prop.PropertyType));
+                            prop.SetValue(tempModel, Convert.ChangeType(val, Nullable.GetUnderlyingType(prop.PropertyType) ?? prop.PropertyType));
                         }
                     }
                 }
