@@ -55,6 +55,7 @@ namespace IxdaLia.Tests
             DataTable table = ModelHelper.ToTable(models);
             Assert.Equal("user_info", table.TableName);
             Assert.Equal(new[] { "Id", "user_name", "Score", "Age" }, table.Columns.Cast<DataColumn>().Select(c => c.ColumnName));
+            Assert.Equal(new object[] { 2, "bob", 0d, DBNull.Value }, table.Rows[1].ItemArray);
             AssertRows(ModelHelper.ToModel<UserInfo>(table).ToArray());
         }
 

@@ -125,13 +125,13 @@ namespace IxdaLia.Pure.Utils
             modelList.AssertNotEmpty(nameof(modelList));
 
             DataTable dataTable = new DataTable();
-            // Columns are added without a type, so every column is a string column and values are
-            // converted to text on assignment.
+            // Each column takes its property's type (a nullable property its underlying type, which
+            // DataColumn requires), so values are kept as they are rather than as text.
             dataTable.TableName = typeof(T).GetTableName();
             PropertyInfo[] propArr = typeof(T).GetProperties().Where(p => !p.IsDefined(typeof(NotToTableColumnAttribute))).ToArray();
             foreach (var prop in propArr)
             {
-                dataTable.Columns.Add(prop.GetColumnName());
+                dataTable.Columns.Add(prop.GetColumnName(), Nullable.GetUnderlyingType(prop.PropertyType) ?? prop.PropertyType);
             }
 
             foreach (T model in modelList)
@@ -140,7 +140,7 @@ namespace IxdaLia.Pure.Utils
                 for (int i = 0; i < propArr.Length; i++)
                 {
                     // A null property value is stored as DBNull.
-                    dRow[propArr[i].GetColumnName()] = propArr[i].GetValue(model);
+                    dRow[propArr[i].GetColumnName()] = propArr[i].GetValue(model) ?? DBNull.Value;
                 }
                 dataTable.Rows.Add(dRow);
             }
