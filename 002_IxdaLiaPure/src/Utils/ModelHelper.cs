@@ -69,9 +69,8 @@ namespace IxdaLia.Pure.Utils
                         var val = dataReader[realColumnName];
                         if (val != DBNull.Value)
                         {
-                            // Convert.ChangeType throws for nullable property types and for values
-                            // that are not IConvertible.
-                            prop.SetValue(tempModel, Convert.ChangeType(val, prop.PropertyType));
+                            // A nullable property takes the value converted to its underlying type.
+                            prop.SetValue(tempModel, Convert.ChangeType(val, Nullable.GetUnderlyingType(prop.PropertyType) ?? prop.PropertyType));
                         }
                     }
                     yield return tempModel;
@@ -108,7 +107,7 @@ namespace IxdaLia.Pure.Utils
                         var val = row[realColumnName];
                         if (val != DBNull.Value)
                         {
-                            prop.SetValue(tempModel, Convert.ChangeType(val, prop.PropertyType));
+                            prop.SetValue(tempModel, Convert.ChangeType(val, Nullable.GetUnderlyingType(prop.PropertyType) ?? prop.PropertyType));
                         }
                     }
                 }
@@ -126,13 +125,13 @@ namespace IxdaLia.Pure.Utils
             modelList.AssertNotEmpty(nameof(modelList));
 
             DataTable dataTable = new DataTable();
-            // Columns are added without a type, so every column is a string column and values are
-            // converted to text on assignment.
+            // Each column takes its property's type (a nullable property its underlying type, which
+            // DataColumn requires), so values are kept as they are rather than as text.
             dataTable.TableName = typeof(T).GetTableName();
             PropertyInfo[] propArr = typeof(T).GetProperties().Where(p => !p.IsDefined(typeof(NotToTableColumnAttribute))).ToArray();
             foreach (var prop in propArr)
             {
-                dataTable.Columns.Add(prop.GetColumnName());
+                dataTable.Columns.Add(prop.GetColumnName(), Nullable.GetUnderlyingType(prop.PropertyType) ?? prop.PropertyType);
             }
 
             foreach (T model in modelList)
@@ -141,7 +140,7 @@ namespace IxdaLia.Pure.Utils
                 for (int i = 0; i < propArr.Length; i++)
                 {
                     // A null property value is stored as DBNull.
-                    dRow[propArr[i].GetColumnName()] = propArr[i].GetValue(model);
+                    dRow[propArr[i].GetColumnName()] = propArr[i].GetValue(model) ?? DBNull.Value;
                 }
                 dataTable.Rows.Add(dRow);
             }
