@@ -75,10 +75,10 @@ namespace IxdaLia.Pure.Mails
         /// </summary>
         protected override string GetContent(SslStream sslStream, string text, int byteLen = 1024, bool isNewLine = true)
         {
-            // Commands are resent until a reply contains "Received", so a reply that never
-            // contains it loops forever.
+            // The command is resent only while the reply is not a "+OK" one; SendPopAndRead reads
+            // each reply whole and throws on "-ERR", so a mail without a Received line ends it too.
             var str = string.Empty;
-            do str = SendPopAndRead(sslStream, text, byteLen, isNewLine); while (!str.Contains("Received"));
+            do str = SendPopAndRead(sslStream, text, byteLen, isNewLine); while (!str.StartsWith("+OK"));
             return str;
         }
     }

@@ -169,11 +169,11 @@ namespace IxdaLia.Pure.Mails
             System.Collections.Generic.IList<string> tos = new System.Collections.Generic.List<string>();
             var subject = string.Empty;
             System.Collections.Generic.IList<string> ccs = new System.Collections.Generic.List<string>();
-            // Starts at 1, so the first remaining header line is never checked.
-            for (int i = 1; i < lines.Count; i++)
+            for (int i = 0; i < lines.Count; i++)
             {
+                // A trailing comment such as "(CST)" after the zone is dropped before parsing.
                 if (lines[i].StartsWith("Date: "))
-                    date = DateTime.Parse(lines[i].Substring("Date: ".Length));
+                    date = DateTime.Parse(Regex.Replace(lines[i].Substring("Date: ".Length), @"\s*\([^)]*\)\s*$", string.Empty));
                 else if (lines[i].StartsWith("From: "))
                     froms = Code(Decode(lines[i].Substring("From: ".Length)));
                 else if (lines[i].StartsWith("To: "))
