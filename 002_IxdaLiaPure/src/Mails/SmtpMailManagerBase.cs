@@ -73,8 +73,10 @@ namespace IxdaLia.Pure.Mails
                         // The TLS handshake must finish before USER/PASS so the code is never sent
                         // in plain text.
                         sslStream.AuthenticateAsClient(_popServer);
-                        // The server's greeting comes first, so each reply read after it is the one to its command.
-                        sslStream.ReadAtLeast(new byte[256], 1);
+                        // The server's greeting comes first and is read up to its line end, so each reply read
+                        // after it is the one to its command.
+                        var greeting = new byte[1];
+                        do sslStream.ReadExactly(greeting); while (greeting[0] != '\n');
                         var retStr = SendPopAndRead(sslStream, "user " + mailAddress);
                         // A wrong code may only show up on the next command, so STAT is the step
                         // that tells a failed login apart.
