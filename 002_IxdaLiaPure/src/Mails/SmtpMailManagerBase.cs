@@ -176,14 +176,16 @@ namespace IxdaLia.Pure.Mails
                 // A trailing comment such as "(CST)" after the zone is dropped before parsing.
                 if (lines[i].StartsWith("Date: "))
                     date = DateTime.Parse(Regex.Replace(lines[i].Substring("Date: ".Length), @"\s*\([^)]*\)\s*$", string.Empty));
+                // Addresses are taken from the header as sent: an encoded display name is left
+                // encoded, so a comma in it cannot split the address list.
                 else if (lines[i].StartsWith("From: "))
-                    froms = Code(Decode(lines[i].Substring("From: ".Length)));
+                    froms = Code(lines[i].Substring("From: ".Length));
                 else if (lines[i].StartsWith("To: "))
-                    tos = Code(Decode(lines[i].Substring("To: ".Length)));
+                    tos = Code(lines[i].Substring("To: ".Length));
                 else if (lines[i].StartsWith("Subject: "))
                     subject = Decode(lines[i].Substring("Subject: ".Length));
                 else if (lines[i].StartsWith("Cc: "))
-                    ccs = Code(Decode(lines[i].Substring("Cc: ".Length)));
+                    ccs = Code(lines[i].Substring("Cc: ".Length));
             }
             return (froms, tos, ccs, subject, date);
         }
@@ -345,7 +347,7 @@ namespace IxdaLia.Pure.Mails
 
                     if (tempValue.ToLower().Contains("b"))
                     {
-                        return Encoding.GetEncoding(encoding1).GetString(Convert.FromBase64String(out1)) + lastValue;//设置编码格式并反转为Base64算法    
+                        return (CodePagesEncodingProvider.Instance.GetEncoding(encoding1) ?? Encoding.GetEncoding(encoding1)).GetString(Convert.FromBase64String(out1)) + lastValue;//设置编码格式并反转为Base64算法    
                     }
 
                     //进行非字节字符串处理
@@ -394,7 +396,7 @@ namespace IxdaLia.Pure.Mails
                     bytes[len++] = (byte)j;
                 }
             }
-            temp = Encoding.GetEncoding(encoding1).GetString(bytes, 0, len);//编码数据
+            temp = (CodePagesEncodingProvider.Instance.GetEncoding(encoding1) ?? Encoding.GetEncoding(encoding1)).GetString(bytes, 0, len);//编码数据
             return temp;
         }
 
