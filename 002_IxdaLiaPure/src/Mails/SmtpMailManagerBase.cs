@@ -353,7 +353,8 @@ namespace IxdaLia.Pure.Mails
                     //进行非字节字符串处理
                     else if (tempValue.ToLower().Contains("q"))
                     {
-                        return DecodeData(out1, encoding1) + lastValue;
+                        // In a Q word "_" stands for a space.
+                        return DecodeData(out1.Replace('_', ' '), encoding1) + lastValue;
                     }
                 }
             }
