@@ -62,6 +62,12 @@ namespace Stubs.MailServer
             lock (_mailboxes) return _mailboxes.TryGetValue(address, out var box) ? box.ToArray() : Array.Empty<string>();
         }
 
+        /// <summary>Stores a mail in a mailbox as given, without the Received line SMTP delivery adds, as a mail put there by other means.</summary>
+        public void Deliver(string address, string mail)
+        {
+            lock (_mailboxes) (_mailboxes.TryGetValue(address, out var box) ? box : _mailboxes[address] = new List<string>()).Add(mail);
+        }
+
         private TcpListener Listen(int port, Func<Stream, Task> serve)
         {
             var listener = new TcpListener(IPAddress.Loopback, port);

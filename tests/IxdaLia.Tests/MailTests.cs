@@ -82,16 +82,24 @@ namespace IxdaLia.Tests
                 other.CC.Add(new MailAddress("12345@qq.com", "Wang"));
                 await client.SendMailAsync(other);
             }
+            // A mail put there by other means: no Received line, Date first with a zone comment, a
+            // sender whose encoded name holds a comma, headers longer than one read and a subject in
+            // two encoded words (GB2312, then UTF-8 with a lower-case q).
+            server.Deliver(user, "Date: Mon, 14 Dec 2026 10:00:00 +0800 (CST)\r\nFrom: =?utf-8?B?546LLCDkupQ=?= <12345@qq.com>\r\nTo: " + user
+                + "\r\nReferences:" + string.Concat(Enumerable.Range(0, 150).Select(i => $"\r\n <{i}.1765700000.reply@mail.163.com>"))
+                + "\r\nSubject: =?gb2312?B?tdrI/Q==?=\r\n =?utf-8?q?=E5=B0=81?=\r\n\r\nb\r\n");
 
-            var result = await manager.GetMailMessageAsync();
+            var result = await manager.GetMailMessageAsync().WaitAsync(TimeSpan.FromSeconds(30));
 
             Assert.True(result.IsSucceed, result.ErrorMessage);
             Assert.Empty(errors);
             var mails = result.PopMails.ToArray();
-            Assert.Equal(new[] { "2", "1" }, mails.Select(m => m.Id));
-            Assert.Equal(("sender@163.com", user, "12345@qq.com", "第二封"), (mails[0].From, mails[0].To, mails[0].CC, mails[0].Subject));
-            Assert.Equal((user, user, "", "first"), (mails[1].From, mails[1].To, mails[1].CC, mails[1].Subject));
-            Assert.InRange(mails[1].SendTime, DateTime.Now.AddMinutes(-5), DateTime.Now.AddMinutes(5));
+            Assert.Equal(new[] { "3", "2", "1" }, mails.Select(m => m.Id));
+            Assert.Equal(("12345@qq.com", user, "", "第三封"), (mails[0].From, mails[0].To, mails[0].CC, mails[0].Subject));
+            Assert.Equal(new DateTime(2026, 12, 14, 2, 0, 0), mails[0].SendTime.ToUniversalTime());
+            Assert.Equal(("sender@163.com", user, "12345@qq.com", "第二封"), (mails[1].From, mails[1].To, mails[1].CC, mails[1].Subject));
+            Assert.Equal((user, user, "", "first"), (mails[2].From, mails[2].To, mails[2].CC, mails[2].Subject));
+            Assert.InRange(mails[2].SendTime, DateTime.Now.AddMinutes(-5), DateTime.Now.AddMinutes(5));
         }
 
         [Theory, InlineData(true), InlineData(false)]
