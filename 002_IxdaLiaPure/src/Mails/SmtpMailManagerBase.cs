@@ -73,8 +73,10 @@ namespace IxdaLia.Pure.Mails
                         // The TLS handshake must finish before USER/PASS so the code is never sent
                         // in plain text.
                         sslStream.AuthenticateAsClient(_popServer);
-                        // The server's greeting comes first, so each reply read after it is the one to its command.
-                        sslStream.ReadAtLeast(new byte[256], 1);
+                        // The server's greeting comes first and is read up to its line end, so each reply read
+                        // after it is the one to its command.
+                        var greeting = new byte[1];
+                        do sslStream.ReadExactly(greeting); while (greeting[0] != '\n');
                         var retStr = SendPopAndRead(sslStream, "user " + mailAddress);
                         // A wrong code may only show up on the next command, so STAT is the step
                         // that tells a failed login apart.
@@ -169,19 +171,21 @@ namespace IxdaLia.Pure.Mails
             System.Collections.Generic.IList<string> tos = new System.Collections.Generic.List<string>();
             var subject = string.Empty;
             System.Collections.Generic.IList<string> ccs = new System.Collections.Generic.List<string>();
-            // Starts at 1, so the first remaining header line is never checked.
-            for (int i = 1; i < lines.Count; i++)
+            for (int i = 0; i < lines.Count; i++)
             {
+                // A trailing comment such as "(CST)" after the zone is dropped before parsing.
                 if (lines[i].StartsWith("Date: "))
-                    date = DateTime.Parse(lines[i].Substring("Date: ".Length));
+                    date = DateTime.Parse(Regex.Replace(lines[i].Substring("Date: ".Length), @"\s*\([^)]*\)\s*$", string.Empty));
+                // Addresses are taken from the header as sent: an encoded display name is left
+                // encoded, so a comma in it cannot split the address list.
                 else if (lines[i].StartsWith("From: "))
-                    froms = Code(Decode(lines[i].Substring("From: ".Length)));
+                    froms = Code(lines[i].Substring("From: ".Length));
                 else if (lines[i].StartsWith("To: "))
-                    tos = Code(Decode(lines[i].Substring("To: ".Length)));
+                    tos = Code(lines[i].Substring("To: ".Length));
                 else if (lines[i].StartsWith("Subject: "))
                     subject = Decode(lines[i].Substring("Subject: ".Length));
                 else if (lines[i].StartsWith("Cc: "))
-                    ccs = Code(Decode(lines[i].Substring("Cc: ".Length)));
+                    ccs = Code(lines[i].Substring("Cc: ".Length));
             }
             return (froms, tos, ccs, subject, date);
         }
@@ -343,13 +347,14 @@ namespace IxdaLia.Pure.Mails
 
                     if (tempValue.ToLower().Contains("b"))
                     {
-                        return Encoding.GetEncoding(encoding1).GetString(Convert.FromBase64String(out1)) + lastValue;//设置编码格式并反转为Base64算法    
+                        return (CodePagesEncodingProvider.Instance.GetEncoding(encoding1) ?? Encoding.GetEncoding(encoding1)).GetString(Convert.FromBase64String(out1)) + lastValue;//设置编码格式并反转为Base64算法    
                     }
 
                     //进行非字节字符串处理
                     else if (tempValue.ToLower().Contains("q"))
                     {
-                        return DecodeData(out1, encoding1) + lastValue;
+                        // In a Q word "_" stands for a space.
+                        return DecodeData(out1.Replace('_', ' '), encoding1) + lastValue;
                     }
                 }
             }
@@ -392,7 +397,7 @@ namespace IxdaLia.Pure.Mails
                     bytes[len++] = (byte)j;
                 }
             }
-            temp = Encoding.GetEncoding(encoding1).GetString(bytes, 0, len);//编码数据
+            temp = (CodePagesEncodingProvider.Instance.GetEncoding(encoding1) ?? Encoding.GetEncoding(encoding1)).GetString(bytes, 0, len);//编码数据
             return temp;
         }
 
