@@ -43,6 +43,9 @@ namespace IxdaLia.Tests
             Assert.True(c.AddIfNotAnyWhile(x => x > 9, () => 10));
             Assert.Equal(new[] { 5, 10 }, c.RemoveAll(x => x >= 5));
             Assert.Equal(new[] { 1, 2, 3, 4 }, c.WhereIf(false, x => false));
+            Assert.Equal(9, c.GetOrAdd(x => x > 8, () => 9));
+            Assert.Equal(9, c.GetOrAdd(x => x > 8, () => 10));
+            Assert.Equal(new[] { 1, 2, 3, 4, 9 }, c);
             ICollection<int> set = new HashSet<int>();
             Assert.Equal(2, set.AddRange(new[] { 1, 1, 2 }).Count);
             var d = new Dictionary<string, int>();

@@ -193,12 +193,12 @@ namespace IxdaLia.Pure.Extensions
             selector.AssertNotNull(nameof(selector));
             factory.AssertNotNull(nameof(factory));
 
-            var element = source.FirstOrDefault(selector);
+            var matched = false;
+            var element = source.FirstOrDefault(e => matched = selector(e));
 
-            // A null test, not a match test, decides the add: a matching element that is itself
-            // null (or any match missed because the default is null) causes a new element to be
-            // added.
-            if (element is null)
+            // A match test, not a null test, decides the add, so a missed match on a value type
+            // (whose default is never null) adds too, and a matching null element is returned.
+            if (!matched)
             {
                 element = factory();
                 source.Add(element);
