@@ -101,10 +101,18 @@ namespace IxdaLia.Tests
                 File.WriteAllText(Path.Combine(deep, "f.txt"), "x");
                 Assert.True(src.CopyDirTo(Path.Combine(root, "dst")));
                 Assert.Equal(Path.Combine(root, "dst", "src", "a", "b", "f.txt"), Assert.Single(Path.Combine(root, "dst").GetFiles()));
+                Assert.True(src.CopyDirTo(src + "2") && src.CopyDirContentTo(src + "3"));
+                Assert.True(File.Exists(Path.Combine(src + "2", "src", "a", "b", "f.txt")) && File.Exists(Path.Combine(src + "3", "a", "b", "f.txt")));
                 Assert.Equal(3, src.GetContents().Count());
                 Assert.True(deep.IsSubDirectoryOf(root));
                 Assert.False(root.IsSubDirectoryOf(deep));
+                Assert.False(src.IsSubDirectoryOf(Path.Combine(root, "v1.2")));
                 Assert.EndsWith(Path.Combine("2024", "1", "2"), root.TryCreateSomeDayDir(new DateTime(2024, 1, 2)));
+                Assert.True(root.CopyDayLogTo(root + "_bak", new DateTime(2024, 1, 2)) && Directory.Exists(root + "_bak"));
+                Directory.Delete(root + "_bak");
+                var relative = Guid.NewGuid().ToString("N");
+                Assert.True(relative.TryCreateSomeDayDir(new DateTime(2024, 1, 2)).IsDirectoryExists());
+                Directory.Delete(relative, true);
                 Assert.Equal("txt", "f.txt".GetFileType());
                 Assert.False(deep.DeleteDirIfEmptyOr());
                 Assert.True(Path.Combine(deep, "f.txt").DeleteFileIfExistOr());

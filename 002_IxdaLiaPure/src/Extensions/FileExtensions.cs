@@ -91,10 +91,10 @@ namespace IxdaLia.Pure.Extensions
             childDirectoryPath = Path.GetFullPath(childDirectoryPath);
 
             // 判断子目录是否是指定父目录的子目录
-            if (childDirectoryPath.HasExtension()) childDirectoryPath = childDirectoryPath.GetParentPath();
+            if (childDirectoryPath.IsFileExists()) childDirectoryPath = childDirectoryPath.GetParentPath();
             else childDirectoryPath = childDirectoryPath.TrimDirectoryEnd();
 
-            if (parentDirectoryPath.HasExtension()) parentDirectoryPath = parentDirectoryPath.GetParentPath();
+            if (parentDirectoryPath.IsFileExists()) parentDirectoryPath = parentDirectoryPath.GetParentPath();
             else parentDirectoryPath = parentDirectoryPath.TrimDirectoryEnd();
 
             return new DirectoryInfo(childDirectoryPath).IsSubDirectoryOf(new DirectoryInfo(parentDirectoryPath));
@@ -181,7 +181,7 @@ namespace IxdaLia.Pure.Extensions
             // existing ancestor.
             if (!directory.IsDirectoryExists())
             {
-                var parent = directory.GetParentPath();
+                var parent = directory.GetFullPath().GetParentPath();
                 if (!parent.IsDirectoryExists())
                 {
                     parent.TryCreateDir();
@@ -194,6 +194,11 @@ namespace IxdaLia.Pure.Extensions
         }
 
         public static string GetFullPath(this string path) => Path.GetFullPath(path);
+
+        /// <summary>
+        /// 完整路径加一个结尾分隔符，以前缀判断目录相同或位于其下："/a/b/" 以 "/a/" 开头，"/ab/" 则不是
+        /// </summary>
+        private static string ToDirPrefix(this string dir) => dir.GetFullPath().TrimDirectoryEnd() + Path.DirectorySeparatorChar;
 
         /// <summary>
         /// 将路径转换为父目录路径
@@ -298,7 +303,7 @@ namespace IxdaLia.Pure.Extensions
         {
             AppUtils.AssertOperationValidation(
                 !destBaseDir.IsNullOrBlank() &&
-                !destBaseDir.ContainsIgnoreCase(srcBaseDir),
+                !destBaseDir.ToDirPrefix().StartsWithIgnoreCase(srcBaseDir.ToDirPrefix()),
                 "目标目录不能为空并且目标目录不允许是源目录的子目录");
 
             // The dated source folder is created if absent, so copying a day with no logs creates
@@ -317,7 +322,7 @@ namespace IxdaLia.Pure.Extensions
         {
             AppUtils.AssertOperationValidation(
                 !destDir.IsNullOrBlank() &&
-                !destDir.ContainsIgnoreCase(srcDir),
+                !destDir.ToDirPrefix().StartsWithIgnoreCase(srcDir.ToDirPrefix()),
                 "目标目录不能为空并且目标目录不允许是源目录的子目录");
 
             // The source folder's own name is appended, so "D:\\a" copied to "E:\\b" lands in
@@ -339,7 +344,7 @@ namespace IxdaLia.Pure.Extensions
 
             AppUtils.AssertOperationValidation(
                 !destDir.IsNullOrBlank() &&
-                !destDir.ContainsIgnoreCase(srcDir),
+                !destDir.ToDirPrefix().StartsWithIgnoreCase(srcDir.ToDirPrefix()),
                 "目标目录不能为空并且目标目录不允许是源目录的子目录");
 
             destDir.TryCreateDir();
