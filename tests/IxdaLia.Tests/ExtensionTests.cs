@@ -187,6 +187,7 @@ namespace IxdaLia.Tests
             Assert.Equal(("a", 2, "d"), ((string)m.O!, m.N, m.S));
             m = typeof(Made).CreateWithExpression<Made>("a", 2, null);
             Assert.Equal(("a", 2, null), ((string)m.O!, m.N, m.S));
+            Assert.Equal(4L, typeof(Tuple<long>).CreateWithExpression<Tuple<long>>(4).Item1);
             m = typeof(Made).CreateWithReflect<Made>("a", 2, "s");
             Assert.Equal(("a", 2, "s"), ((string)m.O!, m.N, m.S));
             Assert.Throws<AssertionException>(() => typeof(Made).CreateWithExpression<object>());

@@ -45,6 +45,7 @@ namespace IxdaLia.Tests
             Assert.Equal(0, typeof(int).CreateWithEmit<int>());
             var t = typeof(Target).CreateWithEmit<Target>("n", 3, 4);
             Assert.Equal(("n", 3, (int?)4), (t.Name, t.Count, t.Size));
+            Assert.Equal(4L, typeof(Tuple<long>).CreateWithEmit<Tuple<long>>(4).Item1);
             t = typeof(Target).CreateWithEmit<Target>(null!, 3, null!);
             Assert.Equal((null, 3, (int?)null), (t.Name, t.Count, t.Size));
             Assert.Throws<InvalidOperationException>(() => typeof(Target).CreateWithEmit<Target>("n", null!, 4));

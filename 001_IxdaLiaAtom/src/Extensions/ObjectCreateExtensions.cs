@@ -45,9 +45,9 @@ namespace IxdaLia.Atom.Extensions
         }
 
         /// <summary>
-        /// Constructor choice: an exact match on the argument runtime types is tried first, then
-        /// the first constructor with the same count whose parameters accept each argument. Null
-        /// arguments are matched as object in the exact lookup.
+        /// Constructor choice: a match on the argument runtime types (exact, or by primitive widening
+        /// such as int for long) is tried first, then the first constructor with the same count whose
+        /// parameters accept each argument. Null arguments are matched as object in the first lookup.
         /// </summary>
         public static T CreateWithEmit<T>(this Type type, params object[] args)
         {
@@ -138,6 +138,14 @@ namespace IxdaLia.Atom.Extensions
                 il.MarkLabel(labelNotNull);
                 if (parameters[i].ParameterType.IsValueType)
                 {
+                    // A value matched by primitive widening (int for long) is changed to the parameter
+                    // type before it is unboxed.
+                    if (parameters[i].ParameterType.IsPrimitive && args[i] != null && args[i].GetType() != parameters[i].ParameterType)
+                    {
+                        il.Emit(OpCodes.Ldtoken, parameters[i].ParameterType);
+                        il.Emit(OpCodes.Call, typeof(Type).GetMethod(nameof(Type.GetTypeFromHandle))!);
+                        il.Emit(OpCodes.Call, typeof(Convert).GetMethod(nameof(Convert.ChangeType), new[] { typeof(object), typeof(Type) })!);
+                    }
                     il.Emit(OpCodes.Unbox_Any, parameters[i].ParameterType);
                 }
                 else

@@ -46,8 +46,9 @@ namespace IxdaLia.Pure.Extensions
             var key = type.FullName + "_" + string.Join("_", argTypes.Select(t => t?.Name));
 
 
-            // An exact signature match is tried first. The assignability search runs only when
-            // that fails and throws MissingMethodException if nothing fits.
+            // The binder's match (exact, or by primitive widening such as int for long) is tried
+            // first. The assignability search runs only when that fails and throws
+            // MissingMethodException if nothing fits.
             var ctor = type.GetConstructor(argTypes) ??
                        DynamicInvokeGetConstructor<T>(type, args.Select(a => a?.GetType()).ToArray()!);
 
@@ -71,14 +72,15 @@ namespace IxdaLia.Pure.Extensions
                 var indexConstant = Expression.Constant(i);
                 var paramExpression = Expression.ArrayIndex(args_, indexConstant);
 
-                // A null in a value-type slot becomes default(T) instead of failing on unboxing.
+                // A null in a value-type slot becomes default(T) instead of failing on unboxing; a
+                // value is unboxed as its own type first, so a widening match (int for long) converts.
                 if (paramType.IsValueType)// 值类型
                 {
                     // val != null ? (int)val : default(int)
                     var conditionExp = Expression.Condition( // 条件运算，当三个参数 ...
                         Expression.Equal(paramExpression, Expression.Constant(null)), // object值是否为null ? 
                         Expression.Default(paramType), // 是 -> default(int)
-                        Expression.Convert(paramExpression, paramType) // 否 -> (int)val
+                        Expression.Convert(Expression.Convert(paramExpression, argTypes[i]), paramType) // 否 -> (long)(int)val
                     );
                     argsExpressions[i] = conditionExp;
                 }
