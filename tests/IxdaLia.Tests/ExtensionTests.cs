@@ -144,8 +144,8 @@ namespace IxdaLia.Tests
             Assert.Equal(1, s.CurrentCount);
             using (s.Lock())
             {
-                s.Lock(10).Dispose();
-                (await s.LockAsync(TimeSpan.FromMilliseconds(10))).Dispose();
+                Assert.Throws<TimeoutException>(() => s.Lock(10));
+                await Assert.ThrowsAsync<TimeoutException>(() => s.LockAsync(TimeSpan.FromMilliseconds(10)));
                 Assert.Equal(0, s.CurrentCount);
             }
             Assert.Equal(1, s.CurrentCount);

@@ -84,9 +84,9 @@ namespace IxdaLia.Pure.Extensions
         }
 
         /// <summary>
-        /// The handle releases once, on its first Dispose, and only when the count was taken: after a
-        /// timed-out wait it releases nothing.
+        /// The handle releases once, on its first Dispose. A timed-out wait throws TimeoutException
+        /// instead, so no handle is handed out without the count and nothing is released for it.
         /// </summary>
-        private static IDisposable GetDispose(this SemaphoreSlim semaphoreSlim, bool taken = true) => new DisposeAction(() => { if (taken) semaphoreSlim.Release(); });
+        private static IDisposable GetDispose(this SemaphoreSlim semaphoreSlim, bool taken = true) => taken ? new DisposeAction(() => { semaphoreSlim.Release(); }) : throw new TimeoutException("等待信号量超时");
     }
 }
