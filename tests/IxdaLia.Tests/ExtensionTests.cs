@@ -43,6 +43,9 @@ namespace IxdaLia.Tests
             Assert.True(c.AddIfNotAnyWhile(x => x > 9, () => 10));
             Assert.Equal(new[] { 5, 10 }, c.RemoveAll(x => x >= 5));
             Assert.Equal(new[] { 1, 2, 3, 4 }, c.WhereIf(false, x => false));
+            Assert.Equal(9, c.GetOrAdd(x => x > 8, () => 9));
+            Assert.Equal(9, c.GetOrAdd(x => x > 8, () => 10));
+            Assert.Equal(new[] { 1, 2, 3, 4, 9 }, c);
             ICollection<int> set = new HashSet<int>();
             Assert.Equal(2, set.AddRange(new[] { 1, 1, 2 }).Count);
             var d = new Dictionary<string, int>();
@@ -98,10 +101,18 @@ namespace IxdaLia.Tests
                 File.WriteAllText(Path.Combine(deep, "f.txt"), "x");
                 Assert.True(src.CopyDirTo(Path.Combine(root, "dst")));
                 Assert.Equal(Path.Combine(root, "dst", "src", "a", "b", "f.txt"), Assert.Single(Path.Combine(root, "dst").GetFiles()));
+                Assert.True(src.CopyDirTo(src + "2") && src.CopyDirContentTo(src + "3"));
+                Assert.True(File.Exists(Path.Combine(src + "2", "src", "a", "b", "f.txt")) && File.Exists(Path.Combine(src + "3", "a", "b", "f.txt")));
                 Assert.Equal(3, src.GetContents().Count());
                 Assert.True(deep.IsSubDirectoryOf(root));
                 Assert.False(root.IsSubDirectoryOf(deep));
+                Assert.False(src.IsSubDirectoryOf(Path.Combine(root, "v1.2")));
                 Assert.EndsWith(Path.Combine("2024", "1", "2"), root.TryCreateSomeDayDir(new DateTime(2024, 1, 2)));
+                Assert.True(root.CopyDayLogTo(root + "_bak", new DateTime(2024, 1, 2)) && Directory.Exists(root + "_bak"));
+                Directory.Delete(root + "_bak");
+                var relative = Guid.NewGuid().ToString("N");
+                Assert.True(relative.TryCreateSomeDayDir(new DateTime(2024, 1, 2)).IsDirectoryExists());
+                Directory.Delete(relative, true);
                 Assert.Equal("txt", "f.txt".GetFileType());
                 Assert.False(deep.DeleteDirIfEmptyOr());
                 Assert.True(Path.Combine(deep, "f.txt").DeleteFileIfExistOr());
@@ -133,8 +144,8 @@ namespace IxdaLia.Tests
             Assert.Equal(1, s.CurrentCount);
             using (s.Lock())
             {
-                s.Lock(10).Dispose();
-                (await s.LockAsync(TimeSpan.FromMilliseconds(10))).Dispose();
+                Assert.Throws<TimeoutException>(() => s.Lock(10));
+                await Assert.ThrowsAsync<TimeoutException>(() => s.LockAsync(TimeSpan.FromMilliseconds(10)));
                 Assert.Equal(0, s.CurrentCount);
             }
             Assert.Equal(1, s.CurrentCount);
@@ -176,6 +187,7 @@ namespace IxdaLia.Tests
             Assert.Equal(("a", 2, "d"), ((string)m.O!, m.N, m.S));
             m = typeof(Made).CreateWithExpression<Made>("a", 2, null);
             Assert.Equal(("a", 2, null), ((string)m.O!, m.N, m.S));
+            Assert.Equal(4L, typeof(Tuple<long>).CreateWithExpression<Tuple<long>>(4).Item1);
             m = typeof(Made).CreateWithReflect<Made>("a", 2, "s");
             Assert.Equal(("a", 2, "s"), ((string)m.O!, m.N, m.S));
             Assert.Throws<AssertionException>(() => typeof(Made).CreateWithExpression<object>());
