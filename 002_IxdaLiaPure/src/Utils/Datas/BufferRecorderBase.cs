@@ -128,8 +128,15 @@ namespace IxdaLia.Pure.Utils.Datas
 
             if (_entries.Count > 0)
             {
-                WriteEntries(_entries);
-                _entries.Clear();
+                // Cleared even when writing throws, so a failed batch is not taken up again.
+                try
+                {
+                    WriteEntries(_entries);
+                }
+                finally
+                {
+                    _entries.Clear();
+                }
             }
         }
 
@@ -144,24 +151,18 @@ namespace IxdaLia.Pure.Utils.Datas
 
         private void WriteEntries(IList<DataEntry> entries)
         {
-            var lines = new List<string>();
-
             foreach (var entry in entries)
             {
                 // The writer is checked per entry so a subclass can swap it mid-batch, for example
-                // when the date changes.
+                // when the date changes; each line is written before the next entry can swap it.
                 _flushWriter = EnsureWriter(entry);
-                lines.Add(FormatEntry(entry));
+                _flushWriter.Write(FormatEntry(entry));
             }
 
-            // Only IOException is caught; a failed batch is logged and its entries are not
-            // retried, since the batch is cleared afterwards.
+            // Only the flush's IOException is caught here; other failures reach the task loop,
+            // which logs them. A failed batch is not retried, since the batch is cleared afterwards.
             try
             {
-                foreach (var line in lines)
-                {
-                    _flushWriter.Write(line);
-                }
                 _flushWriter.Flush();
             }
             catch (IOException ex)

@@ -28,9 +28,10 @@ namespace IxdaLia.Pure.Utils.Datas
 
         protected override IFlushWriter CreateWriter(DataEntry entry)
         {
-            // The file name uses today's date, not the entry's. The header row of property names
-            // is written only into a new (empty) file, not when appending to an existing one.
-            var writer = new ObjectFileWriter(_name, DateTime.Today, _enumFileExtension, _baseDir, true, _encoding);
+            // The file name uses the entry's date, so a day's entries stay in that day's file. The
+            // header row of property names is written only into a new (empty) file, not when
+            // appending to an existing one.
+            var writer = new ObjectFileWriter(_name, entry.Time, _enumFileExtension, _baseDir, true, _encoding);
             if (writer.BaseStream.Length == 0) writer.Write(ToColumnName(entry.Data));
             return writer;
         }
@@ -57,7 +58,17 @@ namespace IxdaLia.Pure.Utils.Datas
         /// which must match the header from ToColumnName.
         /// </summary>
         protected override string FormatEntry(DataEntry entry)
-            => $"{entry.Time:yyyy-MM-dd HH:mm:ss.fff}{_separator}{string.Join(_separator, entry.Data.GetType().GetProperties().Select(p => p.GetValue(entry.Data)))}{AppStatics.NewLineChars}";
+            => $"{entry.Time:yyyy-MM-dd HH:mm:ss.fff}{_separator}{string.Join(_separator, entry.Data.GetType().GetProperties().Select(p => ToField(p.GetValue(entry.Data))))}{AppStatics.NewLineChars}";
+
+        /// <summary>
+        /// As RFC 4180: a value holding the separator, a quote or a line break is wrapped in quotes
+        /// with its quotes doubled, so it stays one field of one row.
+        /// </summary>
+        private string ToField(object value)
+        {
+            var text = value?.ToString() ?? string.Empty;
+            return text.IndexOfAny(new[] { _separator[0], '"', '\r', '\n' }) < 0 ? text : "\"" + text.Replace("\"", "\"\"") + "\"";
+        }
 
         /// <summary>
         /// Columns are built from the first entry's type, so later entries of another type will not
