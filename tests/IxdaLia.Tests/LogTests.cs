@@ -1,6 +1,8 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
 using IxdaLia.Pure.Contracts;
 using IxdaLia.Pure.Contracts.Log;
 using IxdaLia.Pure.Utils.Logs;
@@ -39,6 +41,19 @@ namespace IxdaLia.Tests
             string errors = Read(logger.GetFilePath(EnumLogLevel.Error));
             Assert.Contains("Error e1", errors);
             Assert.Contains("e2" + Environment.NewLine + "Exception: InvalidOperationException", errors);
+        }
+
+        [Fact]
+        public void ImmediateLoggerTakesConcurrentFirstLinesOfALevel()
+        {
+            // Eight threads log the first line of a level at once, so they meet where its file is opened.
+            for (int run = 0; run < 20; run++)
+            {
+                using var logger = new FileImmediateLogger("par" + run, _dir);
+                using var start = new Barrier(8);
+                Task.WaitAll(Enumerable.Range(0, 8).Select(i => Task.Factory.StartNew(() => { start.SignalAndWait(); logger.Info("line" + i); }, TaskCreationOptions.LongRunning)).ToArray());
+                Assert.Equal(8, Read(logger.GetFilePath(EnumLogLevel.Info)).Split('\n').Count(l => l.Contains("Info line")));
+            }
         }
 
         [Fact]

@@ -42,7 +42,7 @@ namespace IxdaLia.Pure.Utils.Logs
                 return this;
             }
 
-            _logQueue!.Enqueue(new LogEntry(level, message));
+            _logQueue?.Enqueue(new LogEntry(level, message));
             return this;
         }
 
@@ -58,13 +58,13 @@ namespace IxdaLia.Pure.Utils.Logs
         protected override void DisposeCore()
         {
             // Order matters: stop accepting, write what is queued, wake the loop so it ends, wait
-            // up to 5 s.
+            // for it to end before the queue and the writers it uses go away.
             _isRunning = false;
             Flush();
             _writeEvent!.Set();
             try
             {
-                _writeTask!.Wait(5000);
+                _writeTask!.Wait();
             }
             finally
             {
@@ -74,8 +74,7 @@ namespace IxdaLia.Pure.Utils.Logs
 
                 try
                 {
-                    // Task.Dispose throws for a task that has not completed, which happens when
-                    // the wait timed out.
+                    // Task.Dispose throws for a task that has not completed.
                     _writeTask!.Dispose();
                 }
                 catch { }
@@ -110,7 +109,10 @@ namespace IxdaLia.Pure.Utils.Logs
         {
             lock (_writeLock)
             {
-                while (_logQueue!.TryDequeue(out var entry))
+                // A batch also ends where the day changes: the new day's first entry closes the
+                // writers the earlier entries of the batch are grouped under.
+                while (_logQueue!.TryPeek(out var next) && (batch.Count == 0 || next.Time.Date == batch[0].Time.Date)
+                       && _logQueue.TryDequeue(out var entry))
                 {
                     batch.Add(entry);
                     // A batch holds at most MaxBatchCount entries; the rest wait for the next

@@ -70,7 +70,8 @@ namespace IxdaLia.Pure.Utils.Logs
 
         /// <summary>
         /// The first entry of a level decides the file its writer opens. Later entries of that
-        /// level reuse the same writer.
+        /// level reuse the same writer. Callers hold their write lock, as the dictionary is not
+        /// thread-safe.
         /// </summary>
         protected virtual IFlushWriter EnsureWriter(LogEntry entry)
         {
