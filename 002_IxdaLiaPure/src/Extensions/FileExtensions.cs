@@ -196,11 +196,6 @@ namespace IxdaLia.Pure.Extensions
         public static string GetFullPath(this string path) => Path.GetFullPath(path);
 
         /// <summary>
-        /// 完整路径加一个结尾分隔符，以前缀判断目录相同或位于其下："/a/b/" 以 "/a/" 开头，"/ab/" 则不是
-        /// </summary>
-        private static string ToDirPrefix(this string dir) => dir.GetFullPath().TrimDirectoryEnd() + Path.DirectorySeparatorChar;
-
-        /// <summary>
         /// 将路径转换为父目录路径
         /// </summary>
         /// <param name="path"></param>
@@ -303,7 +298,7 @@ namespace IxdaLia.Pure.Extensions
         {
             AppUtils.AssertOperationValidation(
                 !destBaseDir.IsNullOrBlank() &&
-                !destBaseDir.ToDirPrefix().StartsWithIgnoreCase(srcBaseDir.ToDirPrefix()),
+                !destBaseDir.IsSubDirectoryOf(srcBaseDir),
                 "目标目录不能为空并且目标目录不允许是源目录的子目录");
 
             // The dated source folder is created if absent, so copying a day with no logs creates
@@ -322,7 +317,7 @@ namespace IxdaLia.Pure.Extensions
         {
             AppUtils.AssertOperationValidation(
                 !destDir.IsNullOrBlank() &&
-                !destDir.ToDirPrefix().StartsWithIgnoreCase(srcDir.ToDirPrefix()),
+                !destDir.IsSubDirectoryOf(srcDir),
                 "目标目录不能为空并且目标目录不允许是源目录的子目录");
 
             // The source folder's own name is appended, so "D:\\a" copied to "E:\\b" lands in
@@ -344,7 +339,7 @@ namespace IxdaLia.Pure.Extensions
 
             AppUtils.AssertOperationValidation(
                 !destDir.IsNullOrBlank() &&
-                !destDir.ToDirPrefix().StartsWithIgnoreCase(srcDir.ToDirPrefix()),
+                !destDir.IsSubDirectoryOf(srcDir),
                 "目标目录不能为空并且目标目录不允许是源目录的子目录");
 
             destDir.TryCreateDir();
