@@ -27,6 +27,12 @@ namespace IxdaLia.Pure.Mails
         private MailMessage _message;
 
         /// <summary>
+        /// Code-page charsets such as GB2312/GBK, common in received mail, are known to
+        /// Encoding.GetEncoding once their provider is registered.
+        /// </summary>
+        static SmtpMailManagerBase() => Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
+
+        /// <summary>
         /// 初始化<see cref="SmtpMailManagerBase"/>的新实例
         /// </summary>
         /// <param name="throwWhenExceptionOccurredEvent">未设置 ExceptionOccurredEventHandler 时,发生异常，是否抛出</param>
@@ -347,7 +353,7 @@ namespace IxdaLia.Pure.Mails
 
                     if (tempValue.ToLower().Contains("b"))
                     {
-                        return (CodePagesEncodingProvider.Instance.GetEncoding(encoding1) ?? Encoding.GetEncoding(encoding1)).GetString(Convert.FromBase64String(out1)) + lastValue;//设置编码格式并反转为Base64算法    
+                        return Encoding.GetEncoding(encoding1).GetString(Convert.FromBase64String(out1)) + lastValue;//设置编码格式并反转为Base64算法    
                     }
 
                     //进行非字节字符串处理
@@ -397,7 +403,7 @@ namespace IxdaLia.Pure.Mails
                     bytes[len++] = (byte)j;
                 }
             }
-            temp = (CodePagesEncodingProvider.Instance.GetEncoding(encoding1) ?? Encoding.GetEncoding(encoding1)).GetString(bytes, 0, len);//编码数据
+            temp = Encoding.GetEncoding(encoding1).GetString(bytes, 0, len);//编码数据
             return temp;
         }
 
