@@ -39,7 +39,7 @@ namespace IxdaLia.Pure.Extensions
                     continue;
                 }
 
-                exp = ((Expression) exp).ToPropertyOrField(parts[i]);
+                exp = exp.ToPropertyOrField(parts[i]);
             }
 
             return exp;
