@@ -27,10 +27,10 @@ namespace IxdaLia.Pure.Extensions
         /// </summary>
         public static string GetColumnName(this MemberInfo memberInfo)
         {
-            var colunmName = memberInfo.Name.ToPascal();
-            if (!memberInfo.IsDefined(typeof(ColumnAttribute))) return colunmName;
-            var colungAttr = memberInfo.GetCustomAttribute<ColumnAttribute>();
-            return colungAttr.Name ?? colunmName;
+            var columnName = memberInfo.Name.ToPascal();
+            if (!memberInfo.IsDefined(typeof(ColumnAttribute))) return columnName;
+            var columnAttribute = memberInfo.GetCustomAttribute<ColumnAttribute>();
+            return columnAttribute.Name ?? columnName;
         }
 
         /// <summary>
