@@ -303,8 +303,8 @@ namespace IxdaLia.Pure.Extensions
 
             // The dated source folder is created if absent, so copying a day with no logs creates
             // an empty source folder and an empty destination.
-            var dirExists = srcBaseDir.TryCreateSomeDayDir(dateTime);
-            return dirExists.CopyDirContentTo(destBaseDir);
+            var dayDir = srcBaseDir.TryCreateSomeDayDir(dateTime);
+            return dayDir.CopyDirContentTo(destBaseDir);
         }
 
         /// <summary>
