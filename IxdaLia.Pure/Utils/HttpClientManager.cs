@@ -28,7 +28,7 @@ namespace IxdaLia.Pure.Utils
         /// <summary>
         ///     Api地址
         /// </summary>
-        private string _baseIPAddress;
+        private string _baseAddress;
 
         /// <summary>
         ///     <see cref="ISerializer" />
@@ -51,7 +51,7 @@ namespace IxdaLia.Pure.Utils
         {
             // The base address is required because every request path is resolved against it
             // through ConcatURL.
-            _baseIPAddress = baseAddress.AssertNotNull(nameof(baseAddress));
+            _baseAddress = baseAddress.AssertNotNull(nameof(baseAddress));
             _serializer = serializer.AssertNotNull(nameof(serializer));
 
             // A default handler keeps the platform's certificate validation; no custom callback is
@@ -62,7 +62,7 @@ namespace IxdaLia.Pure.Utils
             // cancellation token.
             this._httpClient = new HttpClient(handler)
             {
-                BaseAddress = new Uri(_baseIPAddress),
+                BaseAddress = new Uri(_baseAddress),
                 Timeout = TimeSpan.FromSeconds(timeoutSeconds)
             };
         }
