@@ -64,12 +64,12 @@ namespace IxdaLia.Pure.Contracts
         /// <summary>
         /// POST url-encoded表单
         /// </summary>
-        Task<string> PostDicAsync(IDictionary<string, string> temp, string api, CancellationToken cancellationToken = new CancellationToken(), IDictionary<string, string>? headers = null);
+        Task<string> PostDicAsync(IDictionary<string, string> form, string api, CancellationToken cancellationToken = new CancellationToken(), IDictionary<string, string>? headers = null);
 
         /// <summary>
         /// POST url-encoded表单，返回流
         /// </summary>
-        Task<Stream> PostDicWithStreamAsync(IDictionary<string, string> temp, string api, CancellationToken cancellationToken = new CancellationToken(), IDictionary<string, string>? headers = null);
+        Task<Stream> PostDicWithStreamAsync(IDictionary<string, string> form, string api, CancellationToken cancellationToken = new CancellationToken(), IDictionary<string, string>? headers = null);
 
         /// <summary>
         /// POST字节，返回流

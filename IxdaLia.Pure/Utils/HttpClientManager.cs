@@ -234,32 +234,32 @@ namespace IxdaLia.Pure.Utils
         {
             para.AssertNotEmpty(nameof(para));
 
-            var temp = new Dictionary<string, string>();
+            var form = new Dictionary<string, string>();
             foreach (var pair in para)
             {
                 if (pair.Value != null)
                 {
                     if (typeof(string) != pair.Value.GetType())
                     {
-                        temp.Add(pair.Key, this._serializer.Serialize(pair.Value));
+                        form.Add(pair.Key, this._serializer.Serialize(pair.Value));
                     }
                     else
                     {
-                        temp.Add(pair.Key, pair.Value.ToString());
+                        form.Add(pair.Key, pair.Value.ToString());
                     }
                 }
                 else
                 {
-                    temp.Add(pair.Key, string.Empty);
+                    form.Add(pair.Key, string.Empty);
                 }
             }
-            return this.PostDicAsync(temp, api, cancellationToken, headers);
+            return this.PostDicAsync(form, api, cancellationToken, headers);
         }
 
-        public Task<string> PostDicAsync(IDictionary<string, string> temp, string api, CancellationToken cancellationToken = new CancellationToken(), IDictionary<string, string> headers = null)
+        public Task<string> PostDicAsync(IDictionary<string, string> form, string api, CancellationToken cancellationToken = new CancellationToken(), IDictionary<string, string> headers = null)
         {
-            temp.AssertNotEmpty(nameof(temp));
-            var content = new FormUrlEncodedContent(temp);
+            form.AssertNotEmpty(nameof(form));
+            var content = new FormUrlEncodedContent(form);
             content.Headers.ContentType = new MediaTypeHeaderValue("application/x-www-form-urlencoded");
             return this.PostAsync(api, content, cancellationToken, headers);
         }
@@ -267,10 +267,10 @@ namespace IxdaLia.Pure.Utils
         /// <summary>
         /// The body is form-encoded and labelled so; the response is returned as a stream.
         /// </summary>
-        public Task<Stream> PostDicWithStreamAsync(IDictionary<string, string> temp, string api, CancellationToken cancellationToken = new CancellationToken(), IDictionary<string, string> headers = null)
+        public Task<Stream> PostDicWithStreamAsync(IDictionary<string, string> form, string api, CancellationToken cancellationToken = new CancellationToken(), IDictionary<string, string> headers = null)
         {
-            temp.AssertNotEmpty(nameof(temp));
-            var content = new FormUrlEncodedContent(temp);
+            form.AssertNotEmpty(nameof(form));
+            var content = new FormUrlEncodedContent(form);
             content.Headers.ContentType = new MediaTypeHeaderValue("application/x-www-form-urlencoded");
             // Argument order selects the stream-returning PostAsync overload rather than the
             // string one.
