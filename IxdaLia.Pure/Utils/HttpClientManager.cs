@@ -84,10 +84,10 @@ namespace IxdaLia.Pure.Utils
             requestHeaders.AssertNotEmpty(nameof(requestHeaders));
             // A key that is already a default header, or a header not allowed on requests, makes
             // Add throw here.
-            foreach (KeyValuePair<string, string> sPair in requestHeaders)
+            foreach (KeyValuePair<string, string> header in requestHeaders)
             {
                 //验证方式
-                this._httpClient.DefaultRequestHeaders.Add(sPair.Key, sPair.Value);
+                this._httpClient.DefaultRequestHeaders.Add(header.Key, header.Value);
             }
         }
 
@@ -415,8 +415,8 @@ namespace IxdaLia.Pure.Utils
             // Basic scheme: "user:pass" in UTF-8, then Base64; "a:b" becomes "YTpi".
             var credentialString = userName + ":" + password;
             var byteArray = Encoding.UTF8.GetBytes(credentialString);
-            var schema = Convert.ToBase64String(byteArray);
-            return new AuthenticationHeaderValue("Basic", schema);
+            var encodedCredentials = Convert.ToBase64String(byteArray);
+            return new AuthenticationHeaderValue("Basic", encodedCredentials);
         }
 
         private string GetRequestUrl(string api, IDictionary<string, string> parameters = null)
@@ -424,10 +424,10 @@ namespace IxdaLia.Pure.Utils
             if (parameters != null)
             {
                 // Keys and values are URL-encoded, as the form posts are.
-                string prm = StringExtensions.Join("&", parameters.Select(o => WebUtility.UrlEncode(o.Key) + '=' + WebUtility.UrlEncode(o.Value)));
+                string query = StringExtensions.Join("&", parameters.Select(o => WebUtility.UrlEncode(o.Key) + '=' + WebUtility.UrlEncode(o.Value)));
                 // A null parameters map gives no query string, but an empty map still appends a
                 // trailing "?".
-                api = this.ConcatURL(api) + '?' + prm;
+                api = this.ConcatURL(api) + '?' + query;
             }
             else
             {
