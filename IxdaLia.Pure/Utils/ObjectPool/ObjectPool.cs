@@ -67,12 +67,12 @@ namespace IxdaLia.Pure.Utils.ObjectPool
             _expireTimer.Elapsed += (object? sender, ElapsedEventArgs args) =>
             {
                 DateTime currentTime = DateTime.Now;
-                var tmp = _fastItem;
+                var fastItem = _fastItem;
                 // The fast slot is only cleared, not disposed. CompareExchange leaves it alone if
                 // a caller took or replaced it in the meantime.
-                if (tmp != null && tmp.ExpiredTime < currentTime)
+                if (fastItem != null && fastItem.ExpiredTime < currentTime)
                 {
-                    Interlocked.CompareExchange(ref _fastItem, null, tmp);
+                    Interlocked.CompareExchange(ref _fastItem, null, fastItem);
                 }
                 // The sweep runs only when at least one queued object has expired.
                 if (_buffer.IsEmpty || !_buffer.Any((i) => i.ExpiredTime < currentTime))
