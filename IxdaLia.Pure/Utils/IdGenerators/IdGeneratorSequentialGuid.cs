@@ -28,7 +28,7 @@ namespace IxdaLia.Pure.Utils.IdGenerators
 
             // Ticks divided by 10000 gives milliseconds. The bytes are reversed to big-endian so
             // the most significant byte comes first.
-            long timeInMilliseconds = DateTime.UtcNow.Ticks / 10000L;
+            long timeInMilliseconds = DateTime.UtcNow.Ticks / TimeSpan.TicksPerMillisecond;
             byte[] timestamp = BitConverter.GetBytes(timeInMilliseconds);
             if (BitConverter.IsLittleEndian)
             {
