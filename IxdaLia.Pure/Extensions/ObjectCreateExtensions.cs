@@ -53,7 +53,7 @@ namespace IxdaLia.Pure.Extensions
                        DynamicInvokeGetConstructor<T>(type, args.Select(a => a?.GetType()).ToArray()!);
 
             // 参数 (object[] args)
-            var args_ = Expression.Parameter(typeof(object[]), "args");
+            var argsParameter = Expression.Parameter(typeof(object[]), "args");
             // Each argument is converted to the chosen constructor's parameter type; parameters
             // beyond the arguments take their default values.
             var parameters = ctor.GetParameters();
@@ -70,7 +70,7 @@ namespace IxdaLia.Pure.Extensions
                 }
 
                 var indexConstant = Expression.Constant(i);
-                var paramExpression = Expression.ArrayIndex(args_, indexConstant);
+                var paramExpression = Expression.ArrayIndex(argsParameter, indexConstant);
 
                 // A null in a value-type slot becomes default(T) instead of failing on unboxing; a
                 // value is unboxed as its own type first, so a widening match (int for long) converts.
@@ -93,7 +93,7 @@ namespace IxdaLia.Pure.Extensions
             var newExpression = Expression.New(ctor, argsExpressions); // 构建new 表达式树, 有参的构造函数
             // The args array passed to the compiled delegate is the same one whose element types
             // chose the constructor, so every cast lines up by index.
-            var lambda = Expression.Lambda<Func<object[], T>>(Expression.Convert(newExpression, typeof(T)), args_); // 数组实例
+            var lambda = Expression.Lambda<Func<object[], T>>(Expression.Convert(newExpression, typeof(T)), argsParameter); // 数组实例
             return lambda.Compile()(args);
         }
 
@@ -131,17 +131,17 @@ namespace IxdaLia.Pure.Extensions
             // the one with the most parameters wins.
             var ctors = type.GetConstructors()
                 .OrderByDescending(c => c.GetParameters().Length);
-            foreach (var ctor_ in ctors)
+            foreach (var ctor in ctors)
             {
-                var parameterInfos_ = ctor_.GetParameters();
-                if (parameterInfos_.Length < argTypes.Length) continue;
+                var parameters = ctor.GetParameters();
+                if (parameters.Length < argTypes.Length) continue;
 
                 var matched = true;
                 for (var j = 0; j < argTypes.Length; j++)
                 {
                     // Arguments are matched by position only, each by assignability to the
                     // parameter type; a null argument (null type) fits any parameter.
-                    if (argTypes[j] != null && !parameterInfos_[j].ParameterType.IsAssignableFrom(argTypes[j])) // 参数不匹配
+                    if (argTypes[j] != null && !parameters[j].ParameterType.IsAssignableFrom(argTypes[j])) // 参数不匹配
                     {
                         matched = false;
                         break;
@@ -150,9 +150,9 @@ namespace IxdaLia.Pure.Extensions
 
                 // A constructor with more parameters than arguments qualifies only if every extra
                 // parameter has a default value.
-                if (matched && parameterInfos_.Length > argTypes.Length) // 提供的参数少，剩下的是否有默认值
-                    for (var j = argTypes.Length; j < parameterInfos_.Length; j++)
-                        if (!parameterInfos_[j].HasDefaultValue)
+                if (matched && parameters.Length > argTypes.Length) // 提供的参数少，剩下的是否有默认值
+                    for (var j = argTypes.Length; j < parameters.Length; j++)
+                        if (!parameters[j].HasDefaultValue)
                         {
                             matched = false;
                             break;
@@ -161,7 +161,7 @@ namespace IxdaLia.Pure.Extensions
                 if (!matched) continue;
 
 
-                return ctor_;
+                return ctor;
             }
 
 
