@@ -252,15 +252,15 @@ namespace IxdaLia.Pure.Extensions
 
             // Only the items actually added are collected, in input order, and returned as a
             // read-only view.
-            var readOnlyList = new List<T>();
+            var added = new List<T>();
             foreach (var item in items)
             {
                 if (predicate(item)) continue;
                 source.Add(item);
-                readOnlyList.Add(item);
+                added.Add(item);
             }
 
-            return readOnlyList.AsReadOnly();
+            return added.AsReadOnly();
         }
 
         /// <summary>
@@ -307,18 +307,18 @@ namespace IxdaLia.Pure.Extensions
             source.AssertNotNull(nameof(source));
             items.AssertNotNull(nameof(items));
 
-            var collection = new List<T>();
+            var removed = new List<T>();
             foreach (var item in items)
             {
                 // Remove uses the collection's equality and removes one occurrence per call; items
                 // not found are left out of the returned list.
                 if (source.Remove(item))
                 {
-                    collection.Add(item);
+                    removed.Add(item);
                 }
             }
 
-            return collection.AsReadOnly();
+            return removed.AsReadOnly();
         }
 
         /// <summary>
