@@ -279,8 +279,7 @@ namespace IxdaLia.Pure.Extensions
             itemFactory.AssertNotNull(nameof(itemFactory));
 
             // Any stops at the first match; the factory is called only when nothing matches.
-            var anyWhile = source.Any(predicate);
-            if (anyWhile) return false;
+            if (source.Any(predicate)) return false;
 
             source.Add(itemFactory());
             return true;
