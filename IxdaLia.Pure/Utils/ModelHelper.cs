@@ -49,7 +49,7 @@ namespace IxdaLia.Pure.Utils
             // by the caller.
             using (dataReader)
             {
-                T tempModel = default;
+                T model = default;
                 IEnumerable<PropertyInfo> propArr = typeof(T).GetProperties().Where(p => !p.IsDefined(typeof(NotFromTableColumnAttribute)));
                 do
                 {
@@ -59,7 +59,7 @@ namespace IxdaLia.Pure.Utils
                         yield break;
                     }
                     // Each row starts from a new model, so a DBNull column keeps the default.
-                    tempModel = new T();
+                    model = new T();
 
                     foreach (var prop in propArr)
                     {
@@ -70,10 +70,10 @@ namespace IxdaLia.Pure.Utils
                         if (val != DBNull.Value)
                         {
                             // A nullable property takes the value converted to its underlying type.
-                            prop.SetValue(tempModel, Convert.ChangeType(val, Nullable.GetUnderlyingType(prop.PropertyType) ?? prop.PropertyType));
+                            prop.SetValue(model, Convert.ChangeType(val, Nullable.GetUnderlyingType(prop.PropertyType) ?? prop.PropertyType));
                         }
                     }
-                    yield return tempModel;
+                    yield return model;
                 } while (dataReader.Read());
             }
         }
@@ -86,7 +86,7 @@ namespace IxdaLia.Pure.Utils
             {
                 yield break;
             }
-            T tempModel = default;
+            T model = default;
             IEnumerable<PropertyInfo> propArr = typeof(T).GetProperties().Where(p => !p.IsDefined(typeof(NotFromTableColumnAttribute)));
             foreach (DataRow row in table.Rows)
             {
@@ -94,7 +94,7 @@ namespace IxdaLia.Pure.Utils
                 {
                     yield break;
                 }
-                tempModel = new T();
+                model = new T();
 
                 foreach (var prop in propArr)
                 {
@@ -107,11 +107,11 @@ namespace IxdaLia.Pure.Utils
                         var val = row[realColumnName];
                         if (val != DBNull.Value)
                         {
-                            prop.SetValue(tempModel, Convert.ChangeType(val, Nullable.GetUnderlyingType(prop.PropertyType) ?? prop.PropertyType));
+                            prop.SetValue(model, Convert.ChangeType(val, Nullable.GetUnderlyingType(prop.PropertyType) ?? prop.PropertyType));
                         }
                     }
                 }
-                yield return tempModel;
+                yield return model;
             }
         }
 
