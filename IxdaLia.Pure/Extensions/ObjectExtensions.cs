@@ -68,12 +68,12 @@ namespace IxdaLia.Pure.Extensions
             return t;
         }
 
-        internal static TG ConvertToGuid<T, TG>(object gobj)
+        internal static TG ConvertToGuid<T, TG>(object value)
         {
             Guid guid = default;
             try
             {
-                switch (gobj)
+                switch (value)
                 {
                     case Guid gov:
                         guid = gov;
@@ -87,21 +87,21 @@ namespace IxdaLia.Pure.Extensions
                     default:
                         // 使用 TypeDescriptor 转换
                         TypeConverter converter = TypeDescriptor.GetConverter(typeof(TG));
-                        return (TG)converter.ConvertFromInvariantString(gobj.ToString());
+                        return (TG)converter.ConvertFromInvariantString(value.ToString());
                 }
                 return (TG)(object)guid;
             }
             catch (Exception ex)
             {
-                throw new FormatException($"无法将值 '{gobj}' 转换为 Guid 类型", ex);
+                throw new FormatException($"无法将值 '{value}' 转换为 Guid 类型", ex);
             }
         }
-        internal static TD ConvertToDateTime<T, TD>(object dobj)
+        internal static TD ConvertToDateTime<T, TD>(object value)
         {          
             DateTime dt = default;
             try
             {
-                switch (dobj)
+                switch (value)
                 {
                     case DateTime dtv:
                         dt = dtv;
@@ -113,23 +113,23 @@ namespace IxdaLia.Pure.Extensions
                         return (TD)(object)new DateTime(ticks);
                     default:
                         // 使用通用转换
-                        return (TD)(object)Convert.ToDateTime(dobj, CultureInfo.InvariantCulture);
+                        return (TD)(object)Convert.ToDateTime(value, CultureInfo.InvariantCulture);
                 }
                 return (TD)(object)dt;
             }
             catch (Exception ex)
             {
-                throw new FormatException($"无法将值 '{dobj}' 转换为 DateTime 类型", ex);
+                throw new FormatException($"无法将值 '{value}' 转换为 DateTime 类型", ex);
             }
         }
 
-        internal static TE ConvertToEnum<T, TE>(object eobj)
+        internal static TE ConvertToEnum<T, TE>(object value)
         {
             TE tv = default;
 
             try
             {
-                switch (eobj)
+                switch (value)
                 {
 
                     case TE etv:
@@ -145,13 +145,13 @@ namespace IxdaLia.Pure.Extensions
                         return (TE)Enum.ToObject(typeof(TE), i);
                     default:
                         // 使用通用转换
-                        return (TE)Enum.ToObject(typeof(TE), eobj);
+                        return (TE)Enum.ToObject(typeof(TE), value);
                 }
                 return tv;
             }
             catch (Exception ex)
             {
-                throw new InvalidCastException($"无法将值 '{eobj}' 转换为枚举类型 '{typeof(T).Name}'", ex);
+                throw new InvalidCastException($"无法将值 '{value}' 转换为枚举类型 '{typeof(T).Name}'", ex);
             }
         }
          
