@@ -67,18 +67,18 @@ namespace IxdaLia.Pure.Mails
             // OnException instead of a thrown exception.
             try
             {
-                var _popServer = ReceiveServiceHost;
+                var popServer = ReceiveServiceHost;
                 AppUtils.AssertNotNull(_currentCredentials, nameof(_currentCredentials));
                 var mailAddress = _currentCredentials.UserName;
                 var authorizedCode = _currentCredentials.Password;
                 // POP3 over TLS from the first byte (port 995); SslStream's second argument keeps
                 // the inner stream open, and the TcpClient using block closes it.
-                using (var dispos = new TcpClient(_popServer, ReceiveServicePort))
-                    using (var sslStream = new SslStream(dispos.GetStream(), true))
+                using (var tcpClient = new TcpClient(popServer, ReceiveServicePort))
+                    using (var sslStream = new SslStream(tcpClient.GetStream(), true))
                     {
                         // The TLS handshake must finish before USER/PASS so the code is never sent
                         // in plain text.
-                        sslStream.AuthenticateAsClient(_popServer);
+                        sslStream.AuthenticateAsClient(popServer);
                         // The server's greeting comes first and is read up to its line end, so each reply read
                         // after it is the one to its command.
                         var greeting = new byte[1];
