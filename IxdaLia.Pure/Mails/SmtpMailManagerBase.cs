@@ -185,13 +185,13 @@ namespace IxdaLia.Pure.Mails
                 // Addresses are taken from the header as sent: an encoded display name is left
                 // encoded, so a comma in it cannot split the address list.
                 else if (lines[i].StartsWith("From: "))
-                    froms = Code(lines[i].Substring("From: ".Length));
+                    froms = ParseAddresses(lines[i].Substring("From: ".Length));
                 else if (lines[i].StartsWith("To: "))
-                    tos = Code(lines[i].Substring("To: ".Length));
+                    tos = ParseAddresses(lines[i].Substring("To: ".Length));
                 else if (lines[i].StartsWith("Subject: "))
                     subject = Decode(lines[i].Substring("Subject: ".Length));
                 else if (lines[i].StartsWith("Cc: "))
-                    ccs = Code(lines[i].Substring("Cc: ".Length));
+                    ccs = ParseAddresses(lines[i].Substring("Cc: ".Length));
             }
             return (froms, tos, ccs, subject, date);
         }
@@ -294,7 +294,7 @@ namespace IxdaLia.Pure.Mails
         /// <summary>
         /// The addresses of an address header, also in the "Name &lt;address&gt;" form.
         /// </summary>
-        internal static System.Collections.Generic.IList<string> Code(string value)
+        internal static System.Collections.Generic.IList<string> ParseAddresses(string value)
         {
             var addresses = new MailAddressCollection();
             addresses.Add(value);
