@@ -313,54 +313,54 @@ namespace IxdaLia.Pure.Mails
         /// </summary>
         private static string DecodeWord(string value)
         {
-            var encoding1 = @"utf-8";
+            var charset = @"utf-8";
             // Only a value that starts with "=?" is treated as encoded.
             if (value.IndexOf("=?") == 0)
             {
-                string tempValue = "";
+                string marker = "";
                 if (value.Contains("?B?"))
                 {
-                    tempValue = "?B?";
-                    encoding1 = GetStr(value, "=?", tempValue);
+                    marker = "?B?";
+                    charset = GetStr(value, "=?", marker);
                 }
                 if (value.Contains("?b?"))
                 {
-                    tempValue = "?b?";
-                    encoding1 = GetStr(value, "=?", tempValue);
+                    marker = "?b?";
+                    charset = GetStr(value, "=?", marker);
                 }
                 if (value.Contains("?Q?"))
                 {
-                    tempValue = "?Q?";
-                    encoding1 = GetStr(value, "=?", tempValue);
+                    marker = "?Q?";
+                    charset = GetStr(value, "=?", marker);
                 }
                 if (value.Contains("?q?"))
                 {
-                    tempValue = "?q?";
-                    encoding1 = GetStr(value, "=?", tempValue);
+                    marker = "?q?";
+                    charset = GetStr(value, "=?", marker);
                 }
 
-                if (tempValue != "")
+                if (marker != "")
                 {
                     string lastValue = "";
-                    int lastLind = value.LastIndexOf("?=");
+                    int lastIndex = value.LastIndexOf("?=");
                     // Text after the last "?=" is kept and appended to the decoded part.
-                    if (lastLind != (value.TrimEnd().Length - 2))
+                    if (lastIndex != (value.TrimEnd().Length - 2))
                     {
-                        lastValue = value.Substring(lastLind + 2);
+                        lastValue = value.Substring(lastIndex + 2);
                     }
                     // Takes the text between the marker and the word's closing "?=".
-                    string out1 = GetStr(value, tempValue, "?=");
+                    string encodedText = GetStr(value, marker, "?=");
 
-                    if (tempValue.ToLower().Contains("b"))
+                    if (marker.ToLower().Contains("b"))
                     {
-                        return Encoding.GetEncoding(encoding1).GetString(Convert.FromBase64String(out1)) + lastValue;//设置编码格式并反转为Base64算法    
+                        return Encoding.GetEncoding(charset).GetString(Convert.FromBase64String(encodedText)) + lastValue;//设置编码格式并反转为Base64算法    
                     }
 
                     //进行非字节字符串处理
-                    else if (tempValue.ToLower().Contains("q"))
+                    else if (marker.ToLower().Contains("q"))
                     {
                         // In a Q word "_" stands for a space.
-                        return DecodeData(out1.Replace('_', ' '), encoding1) + lastValue;
+                        return DecodeData(encodedText.Replace('_', ' '), charset) + lastValue;
                     }
                 }
             }
@@ -371,7 +371,7 @@ namespace IxdaLia.Pure.Mails
         /// Quoted-printable decoding: "=4E" gives byte 0x4E, "=" before CRLF is a soft break, and
         /// bare CR or LF is dropped.
         /// </summary>
-        internal static string DecodeData(string data, string encoding1)
+        internal static string DecodeData(string data, string charset)
         {
             string temp = "";
             // Decoded output never has more bytes than input characters, so data.Length is always
@@ -380,8 +380,8 @@ namespace IxdaLia.Pure.Mails
             int len = 0;
             for (int i = 0; i < data.Length; i++)
             {
-                char j = data[i];
-                if (j == '=')
+                char c = data[i];
+                if (c == '=')
                 {
                     i++;
                     if (i < data.Length && (char.IsDigit(data[i]) || char.IsLetter(data[i])))
@@ -398,12 +398,12 @@ namespace IxdaLia.Pure.Mails
                         continue;
                     }
                 }
-                if (j != '\r' && j != '\n')//去掉编码数据中无用的回车换行符
+                if (c != '\r' && c != '\n')//去掉编码数据中无用的回车换行符
                 {
-                    bytes[len++] = (byte)j;
+                    bytes[len++] = (byte)c;
                 }
             }
-            temp = Encoding.GetEncoding(encoding1).GetString(bytes, 0, len);//编码数据
+            temp = Encoding.GetEncoding(charset).GetString(bytes, 0, len);//编码数据
             return temp;
         }
 
