@@ -373,7 +373,6 @@ namespace IxdaLia.Pure.Mails
         /// </summary>
         internal static string DecodeData(string data, string charset)
         {
-            string temp = "";
             // Decoded output never has more bytes than input characters, so data.Length is always
             // large enough.
             byte[] bytes = new byte[data.Length];
@@ -403,8 +402,7 @@ namespace IxdaLia.Pure.Mails
                     bytes[len++] = (byte)c;
                 }
             }
-            temp = Encoding.GetEncoding(charset).GetString(bytes, 0, len);//编码数据
-            return temp;
+            return Encoding.GetEncoding(charset).GetString(bytes, 0, len);//编码数据
         }
 
         /// <summary>
@@ -421,8 +419,7 @@ namespace IxdaLia.Pure.Mails
             int s = txt.IndexOf(start);
             int e = txt.LastIndexOf(end);
             if (s == -1 || e == -1) return txt;
-            string middle = txt.Substring(s + start.Length, e - s - start.Length);
-            return middle;
+            return txt.Substring(s + start.Length, e - s - start.Length);
         }
 
     }
