@@ -45,8 +45,7 @@ namespace IxdaLia.Pure.Utils.Encrypts
             {
                 sb.Append(byteStr);
             }
-            string result = sb.ToString();
-            return result;
+            return sb.ToString();
         }
     }
 }

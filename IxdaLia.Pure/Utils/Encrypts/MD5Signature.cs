@@ -16,14 +16,12 @@ namespace IxdaLia.Pure.Utils.Encrypts
         protected override string SignDataCore(string plainText)
         {
             byte[] originalBytes = GetBytes(plainText);
-            int offset = 0;
-            int length = originalBytes.Length;
 
             var sb = new StringBuilder();
             using (MD5 md5 = MD5.Create())
             {
                 // Hashes the whole array; MD5 always yields 16 bytes.
-                byte[] bytes = md5.ComputeHash(originalBytes, offset, length);
+                byte[] bytes = md5.ComputeHash(originalBytes, 0, originalBytes.Length);
                 // Each byte becomes two uppercase hex digits, so the signature is always 32
                 // characters, e.g. 0x0A gives "0A".
                 for (var i = 0; i < bytes.Length; i++)
