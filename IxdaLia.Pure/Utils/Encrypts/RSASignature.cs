@@ -57,9 +57,9 @@ namespace IxdaLia.Pure.Utils.Encrypts
 
                 // Signs a SHA-256 hash of the text with PKCS#1 v1.5 padding; VerifyDataCore must
                 // use the same hash and padding.
-                byte[] encrypted = rsa.SignData(GetBytes(plainText), HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
+                byte[] signature = rsa.SignData(GetBytes(plainText), HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
 
-                return Convert.ToBase64String(encrypted);
+                return Convert.ToBase64String(signature);
             }
         }
 
