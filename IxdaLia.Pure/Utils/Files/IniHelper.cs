@@ -214,7 +214,7 @@ public class IniHelper : MarshalByRefObject
     {
         // The size is counted in characters. The allocation is 32767 * sizeof(char) = 65534 bytes.
         uint MAX_BUFFER = 32767;//32KB
-        string[] ParmString = new string[0];
+        string[] keyPairs = new string[0];
         IntPtr pReturnedString = Marshal.AllocCoTaskMem((int)MAX_BUFFER * sizeof(char));
         uint bytesReturned = GetPrivateProfileSection(section, pReturnedString, MAX_BUFFER, iniFile);
         // GetPrivateProfileSection returns nSize - 2 when the section does not fit. Such a cut
@@ -226,11 +226,11 @@ public class IniHelper : MarshalByRefObject
             // characters.
             string returnedString = Marshal.PtrToStringAuto(pReturnedString, (int)bytesReturned);
             // new char[1] is a single zero char, so each entry is one "key=value" line.
-            ParmString = returnedString.Split(new char[1], StringSplitOptions.RemoveEmptyEntries);
+            keyPairs = returnedString.Split(new char[1], StringSplitOptions.RemoveEmptyEntries);
         }
         // This frees the block from AllocCoTaskMem above.
         Marshal.FreeCoTaskMem(pReturnedString); //Prevent Memory Leaks
-        return ParmString;
+        return keyPairs;
     }
 
 
