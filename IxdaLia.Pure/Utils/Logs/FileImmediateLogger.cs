@@ -42,8 +42,8 @@ namespace IxdaLia.Pure.Utils.Logs
         /// </summary>
         protected override IFlushWriter EnsureWriter(LogEntry entry)
         {
-            var tarDt = entry.Time.Date;
-            if (tarDt != _currentDate)
+            var entryDate = entry.Time.Date;
+            if (entryDate != _currentDate)
             {
                 foreach(var entryWriter in _writers.Values)
                 {
@@ -51,7 +51,7 @@ namespace IxdaLia.Pure.Utils.Logs
                 }
 
                 _writers.Clear();
-                _currentDate= tarDt;
+                _currentDate= entryDate;
             }
             return base.EnsureWriter(entry);
         }
