@@ -22,7 +22,7 @@ namespace IxdaLia.Pure.Utils.Datas
             _enumFileExtension = enumFileExtension;
         }
 
-        private string _separator => _enumFileExtension == EnumFileExtension.Log ? "\t" : ",";
+        private string Separator => _enumFileExtension == EnumFileExtension.Log ? "\t" : ",";
 
         #region 实现继承
 
@@ -58,7 +58,7 @@ namespace IxdaLia.Pure.Utils.Datas
         /// which must match the header from ToColumnName.
         /// </summary>
         protected override string FormatEntry(DataEntry entry)
-            => $"{entry.Time:yyyy-MM-dd HH:mm:ss.fff}{_separator}{string.Join(_separator, entry.Data.GetType().GetProperties().Select(p => ToField(p.GetValue(entry.Data))))}{AppStatics.NewLineChars}";
+            => $"{entry.Time:yyyy-MM-dd HH:mm:ss.fff}{Separator}{string.Join(Separator, entry.Data.GetType().GetProperties().Select(p => ToField(p.GetValue(entry.Data))))}{AppStatics.NewLineChars}";
 
         /// <summary>
         /// As RFC 4180: a value holding the separator, a quote or a line break is wrapped in quotes
@@ -67,14 +67,14 @@ namespace IxdaLia.Pure.Utils.Datas
         private string ToField(object value)
         {
             var text = value?.ToString() ?? string.Empty;
-            return text.IndexOfAny(new[] { _separator[0], '"', '\r', '\n' }) < 0 ? text : "\"" + text.Replace("\"", "\"\"") + "\"";
+            return text.IndexOfAny(new[] { Separator[0], '"', '\r', '\n' }) < 0 ? text : "\"" + text.Replace("\"", "\"\"") + "\"";
         }
 
         /// <summary>
         /// Columns are built from the first entry's type, so later entries of another type will not
         /// line up with the header.
         /// </summary>
-        private string ToColumnName(object data) => "Time" + _separator + string.Join(_separator, data.GetType().GetProperties().Select(p => p.Name)) + AppStatics.NewLineChars;
+        private string ToColumnName(object data) => "Time" + Separator + string.Join(Separator, data.GetType().GetProperties().Select(p => p.Name)) + AppStatics.NewLineChars;
 
 
         #endregion
