@@ -67,18 +67,18 @@ namespace IxdaLia.Pure.Mails
             // OnException instead of a thrown exception.
             try
             {
-                var _popServer = ReceiveServiceHost;
+                var popServer = ReceiveServiceHost;
                 AppUtils.AssertNotNull(_currentCredentials, nameof(_currentCredentials));
                 var mailAddress = _currentCredentials.UserName;
                 var authorizedCode = _currentCredentials.Password;
                 // POP3 over TLS from the first byte (port 995); SslStream's second argument keeps
                 // the inner stream open, and the TcpClient using block closes it.
-                using (var dispos = new TcpClient(_popServer, ReceiveServicePort))
-                    using (var sslStream = new SslStream(dispos.GetStream(), true))
+                using (var tcpClient = new TcpClient(popServer, ReceiveServicePort))
+                    using (var sslStream = new SslStream(tcpClient.GetStream(), true))
                     {
                         // The TLS handshake must finish before USER/PASS so the code is never sent
                         // in plain text.
-                        sslStream.AuthenticateAsClient(_popServer);
+                        sslStream.AuthenticateAsClient(popServer);
                         // The server's greeting comes first and is read up to its line end, so each reply read
                         // after it is the one to its command.
                         var greeting = new byte[1];
@@ -185,13 +185,13 @@ namespace IxdaLia.Pure.Mails
                 // Addresses are taken from the header as sent: an encoded display name is left
                 // encoded, so a comma in it cannot split the address list.
                 else if (lines[i].StartsWith("From: "))
-                    froms = Code(lines[i].Substring("From: ".Length));
+                    froms = ParseAddresses(lines[i].Substring("From: ".Length));
                 else if (lines[i].StartsWith("To: "))
-                    tos = Code(lines[i].Substring("To: ".Length));
+                    tos = ParseAddresses(lines[i].Substring("To: ".Length));
                 else if (lines[i].StartsWith("Subject: "))
                     subject = Decode(lines[i].Substring("Subject: ".Length));
                 else if (lines[i].StartsWith("Cc: "))
-                    ccs = Code(lines[i].Substring("Cc: ".Length));
+                    ccs = ParseAddresses(lines[i].Substring("Cc: ".Length));
             }
             return (froms, tos, ccs, subject, date);
         }
@@ -294,7 +294,7 @@ namespace IxdaLia.Pure.Mails
         /// <summary>
         /// The addresses of an address header, also in the "Name &lt;address&gt;" form.
         /// </summary>
-        internal static System.Collections.Generic.IList<string> Code(string value)
+        internal static System.Collections.Generic.IList<string> ParseAddresses(string value)
         {
             var addresses = new MailAddressCollection();
             addresses.Add(value);
@@ -313,54 +313,54 @@ namespace IxdaLia.Pure.Mails
         /// </summary>
         private static string DecodeWord(string value)
         {
-            var encoding1 = @"utf-8";
+            var charset = @"utf-8";
             // Only a value that starts with "=?" is treated as encoded.
             if (value.IndexOf("=?") == 0)
             {
-                string tempValue = "";
+                string marker = "";
                 if (value.Contains("?B?"))
                 {
-                    tempValue = "?B?";
-                    encoding1 = GetStr(value, "=?", tempValue);
+                    marker = "?B?";
+                    charset = GetStr(value, "=?", marker);
                 }
                 if (value.Contains("?b?"))
                 {
-                    tempValue = "?b?";
-                    encoding1 = GetStr(value, "=?", tempValue);
+                    marker = "?b?";
+                    charset = GetStr(value, "=?", marker);
                 }
                 if (value.Contains("?Q?"))
                 {
-                    tempValue = "?Q?";
-                    encoding1 = GetStr(value, "=?", tempValue);
+                    marker = "?Q?";
+                    charset = GetStr(value, "=?", marker);
                 }
                 if (value.Contains("?q?"))
                 {
-                    tempValue = "?q?";
-                    encoding1 = GetStr(value, "=?", tempValue);
+                    marker = "?q?";
+                    charset = GetStr(value, "=?", marker);
                 }
 
-                if (tempValue != "")
+                if (marker != "")
                 {
                     string lastValue = "";
-                    int lastLind = value.LastIndexOf("?=");
+                    int lastIndex = value.LastIndexOf("?=");
                     // Text after the last "?=" is kept and appended to the decoded part.
-                    if (lastLind != (value.TrimEnd().Length - 2))
+                    if (lastIndex != (value.TrimEnd().Length - 2))
                     {
-                        lastValue = value.Substring(lastLind + 2);
+                        lastValue = value.Substring(lastIndex + 2);
                     }
                     // Takes the text between the marker and the word's closing "?=".
-                    string out1 = GetStr(value, tempValue, "?=");
+                    string encodedText = GetStr(value, marker, "?=");
 
-                    if (tempValue.ToLower().Contains("b"))
+                    if (marker.ToLower().Contains("b"))
                     {
-                        return Encoding.GetEncoding(encoding1).GetString(Convert.FromBase64String(out1)) + lastValue;//设置编码格式并反转为Base64算法    
+                        return Encoding.GetEncoding(charset).GetString(Convert.FromBase64String(encodedText)) + lastValue;//设置编码格式并反转为Base64算法    
                     }
 
                     //进行非字节字符串处理
-                    else if (tempValue.ToLower().Contains("q"))
+                    else if (marker.ToLower().Contains("q"))
                     {
                         // In a Q word "_" stands for a space.
-                        return DecodeData(out1.Replace('_', ' '), encoding1) + lastValue;
+                        return DecodeData(encodedText.Replace('_', ' '), charset) + lastValue;
                     }
                 }
             }
@@ -371,17 +371,16 @@ namespace IxdaLia.Pure.Mails
         /// Quoted-printable decoding: "=4E" gives byte 0x4E, "=" before CRLF is a soft break, and
         /// bare CR or LF is dropped.
         /// </summary>
-        internal static string DecodeData(string data, string encoding1)
+        internal static string DecodeData(string data, string charset)
         {
-            string temp = "";
             // Decoded output never has more bytes than input characters, so data.Length is always
             // large enough.
             byte[] bytes = new byte[data.Length];
             int len = 0;
             for (int i = 0; i < data.Length; i++)
             {
-                char j = data[i];
-                if (j == '=')
+                char c = data[i];
+                if (c == '=')
                 {
                     i++;
                     if (i < data.Length && (char.IsDigit(data[i]) || char.IsLetter(data[i])))
@@ -398,13 +397,12 @@ namespace IxdaLia.Pure.Mails
                         continue;
                     }
                 }
-                if (j != '\r' && j != '\n')//去掉编码数据中无用的回车换行符
+                if (c != '\r' && c != '\n')//去掉编码数据中无用的回车换行符
                 {
-                    bytes[len++] = (byte)j;
+                    bytes[len++] = (byte)c;
                 }
             }
-            temp = Encoding.GetEncoding(encoding1).GetString(bytes, 0, len);//编码数据
-            return temp;
+            return Encoding.GetEncoding(charset).GetString(bytes, 0, len);//编码数据
         }
 
         /// <summary>
@@ -421,8 +419,7 @@ namespace IxdaLia.Pure.Mails
             int s = txt.IndexOf(start);
             int e = txt.LastIndexOf(end);
             if (s == -1 || e == -1) return txt;
-            string middle = txt.Substring(s + start.Length, e - s - start.Length);
-            return middle;
+            return txt.Substring(s + start.Length, e - s - start.Length);
         }
 
     }
