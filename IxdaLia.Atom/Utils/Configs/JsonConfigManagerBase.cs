@@ -84,9 +84,7 @@ namespace IxdaLia.Atom.Utils.Configs
         /// </summary>
         protected override T? ReadConfigNodeCore<T>(IList<string> childKeys, T? defaultValue = default) where T : default
         {
-            var node = this._business;
-
-            JToken token = node;
+            JToken token = this._business;
 
             var father = childKeys.Take(childKeys.Count - 1);
 
@@ -130,8 +128,7 @@ namespace IxdaLia.Atom.Utils.Configs
             // A null value is stored as a C# null assignment; FromObject snapshots the value, so
             // later changes to the object are not reflected.
             var jvalue = value == null ? null : JToken.FromObject(value, JsonSerializer.CreateDefault());
-            JToken token = this._business;
-            JToken latest = token;
+            JToken latest = this._business;
             foreach (var child in
                 childKeys.Take(childKeys.Count - 1))
             {

@@ -61,10 +61,9 @@ namespace IxdaLia.Atom.Utils.Configs
         {
             try
             {
-                JToken token = this._business;
-                JToken node = token;
-                var existsLeaf = childKeys.Take(childKeys.Count - 1);
-                foreach (var child in existsLeaf)
+                JToken node = this._business;
+                var fathers = childKeys.Take(childKeys.Count - 1);
+                foreach (var child in fathers)
                 {
                     if (node[child].IsNullOr(t => t is JValue))
                     {
