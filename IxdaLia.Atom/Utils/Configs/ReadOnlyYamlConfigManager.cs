@@ -100,10 +100,10 @@ namespace IxdaLia.Atom.Utils.Configs
             try
             {
                 var node = GetLeafNode(childKeys);
-                var t = node[childKeys.Last()];
+                var value = node[childKeys.Last()];
                 // Exceptions from the lookup or conversion land in the catch and yield
                 // defaultValue.
-                return ConvertNode<T, T>(t, typeof(T), defaultValue);
+                return ConvertNode<T>(value, typeof(T), defaultValue);
 
             }
             catch (Exception ex)
@@ -128,7 +128,7 @@ namespace IxdaLia.Atom.Utils.Configs
         /// conversion is tried, and only then a YAML round trip, e.g. a nested mapping into a
         /// class.
         /// </summary>
-        private TV? ConvertNode<T, TV>(object node, Type targetType, TV defaultV)
+        private TV? ConvertNode<TV>(object node, Type targetType, TV defaultV)
         {
             if (node == null)
                 return defaultV;
@@ -146,7 +146,7 @@ namespace IxdaLia.Atom.Utils.Configs
             }
             catch
             {
-                v = ConvertNodePro<T, TV, TV>(node);
+                v = ConvertNodePro<TV>(node);
             }
 
             return v;
@@ -154,14 +154,14 @@ namespace IxdaLia.Atom.Utils.Configs
 
         /// <summary>
         /// Serializes the raw node back to YAML and deserializes it as TT, letting the deserializer
-        /// map nested dictionaries onto typed properties. T and TY are not used.
+        /// map nested dictionaries onto typed properties.
         /// </summary>
-        private TT? ConvertNodePro<T, TY, TT>(object a)
+        private TT? ConvertNodePro<TT>(object node)
         {
 
-            var str = _serializer.Serialize(a);
-            using var sw = new StringReader(str);
-            return _deserializer.Deserialize<TT>(sw);
+            var str = _serializer.Serialize(node);
+            using var reader = new StringReader(str);
+            return _deserializer.Deserialize<TT>(reader);
         }
         /// <summary>
         /// Without this, scalars would be typed from their content; forcing string keeps dictionary

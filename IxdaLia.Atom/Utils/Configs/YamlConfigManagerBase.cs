@@ -114,8 +114,8 @@ namespace IxdaLia.Atom.Utils.Configs
             try
             {
                 var node = GetLeafNode(childKeys);
-                var t = node[childKeys.Last()];
-                return ConvertNode<T, T>(t, typeof(T), defaultValue);
+                var value = node[childKeys.Last()];
+                return ConvertNode<T>(value, typeof(T), defaultValue);
 
             }
             catch (Exception ex)
@@ -184,7 +184,7 @@ namespace IxdaLia.Atom.Utils.Configs
         /// Reads return stored values directly when the type matches exactly; otherwise conversion
         /// and then a YAML round trip are tried.
         /// </summary>
-        private TV? ConvertNode<T, TV>(object node, Type targetType, TV defaultV)
+        private TV? ConvertNode<TV>(object node, Type targetType, TV defaultV)
         {
             if (node == null)
                 return defaultV;
@@ -202,18 +202,18 @@ namespace IxdaLia.Atom.Utils.Configs
             }
             catch
             {
-                v = ConvertNodePro<T, TV, TV>(node);
+                v = ConvertNodePro<TV>(node);
             }
 
             return v;
         }
 
-        private TT? ConvertNodePro<T, TY, TT>(object a)
+        private TT? ConvertNodePro<TT>(object node)
         {
 
-            var str = _serializer.Serialize(a);
-            using var sw = new StringReader(str);
-            return _deserializer.Deserialize<TT>(sw);
+            var str = _serializer.Serialize(node);
+            using var reader = new StringReader(str);
+            return _deserializer.Deserialize<TT>(reader);
         }
         class ForceStringKeysResolver : INodeTypeResolver
         {
