@@ -69,7 +69,7 @@ namespace IxdaLia.Atom.Utils.Configs
         /// Returns the mapping that holds the last key. Throws KeyNotFoundException for any missing
         /// key, and fails validation if a parent is not a mapping.
         /// </summary>
-        private Dictionary<object, object> GetLeafNode(IList<string> childKeys)
+        private Dictionary<object, object> GetLeafParent(IList<string> childKeys)
         {
             var node = _business;
 
@@ -99,7 +99,7 @@ namespace IxdaLia.Atom.Utils.Configs
             this.CheckDispose();
             try
             {
-                var node = GetLeafNode(childKeys);
+                var node = GetLeafParent(childKeys);
                 var value = node[childKeys.Last()];
                 // Exceptions from the lookup or conversion land in the catch and yield
                 // defaultValue.

@@ -79,7 +79,7 @@ namespace IxdaLia.Atom.Utils.Configs
         /// Returns the parent mapping of the last key. Throws if any key in the path is missing or
         /// a parent is not a mapping; callers catch this.
         /// </summary>
-        private Dictionary<object, object> GetLeafNode(IList<string> childKeys)
+        private Dictionary<object, object> GetLeafParent(IList<string> childKeys)
         {
             var node = this._business;
 
@@ -113,7 +113,7 @@ namespace IxdaLia.Atom.Utils.Configs
             this.CheckDispose();
             try
             {
-                var node = GetLeafNode(childKeys);
+                var node = GetLeafParent(childKeys);
                 var value = node[childKeys.Last()];
                 return ConvertNode<T>(value, typeof(T), defaultValue);
 
@@ -138,7 +138,7 @@ namespace IxdaLia.Atom.Utils.Configs
         {
             try
             {
-                var node = GetLeafNode(childKeys);
+                var node = GetLeafParent(childKeys);
                 return node.Remove(childKeys.Last());
             }
             catch (Exception ex)
