@@ -361,11 +361,11 @@ namespace IxdaLia.Wpf.Atom.Utils
                     return SwitchTheme(lightThemeUri, darkThemeUri);
                 }
 
-                var darkRed = (from a in source
+                var darkRes = (from a in source
                                where ResourceEquals(a, darkThemeUri)
                                select a).FirstOrDefault();
 
-                if (darkRed is not null)
+                if (darkRes is not null)
                 {
                     return SwitchTheme(darkThemeUri, lightThemeUri);
                 }
