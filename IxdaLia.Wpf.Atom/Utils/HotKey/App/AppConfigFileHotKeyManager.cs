@@ -19,7 +19,7 @@ namespace IxdaLia.Wpf.Atom.Utils.HotKey.App
         {
             // Fails fast on a missing config manager, since every group and every disposal uses
             // it.
-            _configManager = AppUtils.AssertNotNull(configManager, nameof(IConfigManager)); ;
+            _configManager = AppUtils.AssertNotNull(configManager, nameof(IConfigManager));
         }
 
         /// <summary>
