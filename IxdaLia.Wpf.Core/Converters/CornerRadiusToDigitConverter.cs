@@ -18,21 +18,21 @@ public class CornerRadiusToDigitConverter : IValueConverter
         // corner in the same order.
         if (value is CornerRadius cornerRadius)
         {
-            if (parameter is EnumCornerRadius radius)
+            if (parameter is EnumCornerRadius dir)
             {
-                if ((radius & EnumCornerRadius.LeftTop) != 0)
+                if ((dir & EnumCornerRadius.LeftTop) != 0)
                 {
                     return cornerRadius.TopLeft * 2;
                 }
-                else if ((radius & EnumCornerRadius.RightTop) != 0)
+                else if ((dir & EnumCornerRadius.RightTop) != 0)
                 {
                     return cornerRadius.TopRight * 2;
                 }
-                else if ((radius & EnumCornerRadius.RightBottom) != 0)
+                else if ((dir & EnumCornerRadius.RightBottom) != 0)
                 {
                     return cornerRadius.BottomRight * 2;
                 }
-                else if ((radius & EnumCornerRadius.LeftBottom) != 0)
+                else if ((dir & EnumCornerRadius.LeftBottom) != 0)
                 {
                     return cornerRadius.BottomLeft * 2;
                 }
