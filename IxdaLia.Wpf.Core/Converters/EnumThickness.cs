@@ -1,9 +1,5 @@
 using System;
 using System.Diagnostics.CodeAnalysis;
-using ComponentModel = System.ComponentModel;
-using Diagnostics = System.Diagnostics;
-using Exception = System.Exception;
-using String = System.String;
 
 namespace IxdaLia.Wpf.Core.Converters
 {

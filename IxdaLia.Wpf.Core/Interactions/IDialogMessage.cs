@@ -1,5 +1,4 @@
 using IxdaLia.Pure.Contracts;
-using Pure = IxdaLia.Pure;
 
 using System.Diagnostics.CodeAnalysis;
 using System.Runtime.CompilerServices;
@@ -13,7 +12,7 @@ namespace IxdaLia.Wpf.Core.Interactions
     /// </summary>
     public interface IDialogMessage
     {
-        Pure.Contracts.DialogMessage DialogMessage { get; }
+        DialogMessage DialogMessage { get; }
     }
 
 
