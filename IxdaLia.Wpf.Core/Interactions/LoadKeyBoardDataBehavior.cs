@@ -16,16 +16,16 @@ namespace IxdaLia.Wpf.Core.Interactions
         {
             if (sender is FrameworkElement fe)
             {
-                if (fe.DataContext is IHotKey<Key, ModifierKeys> k)
+                if (fe.DataContext is IHotKey<Key, ModifierKeys> wpfHotKey)
                 {
-                    k.Fill(e);
+                    wpfHotKey.Fill(e);
                     // The event is handled only when a hotkey consumer took it; otherwise it keeps
                     // routing.
                     e.Handled = true;
                 }
-                else if (fe.DataContext is IHotKey<CustomKeys, CustomModifierKeys> b)
+                else if (fe.DataContext is IHotKey<CustomKeys, CustomModifierKeys> customHotKey)
                 {
-                    b.Fill(e);
+                    customHotKey.Fill(e);
                     e.Handled = true;
                 }
             }
