@@ -22,15 +22,15 @@ public class ClipElementBehavior : Behavior<FrameworkElement>
 
     private void AssociatedObject_SizeChanged(object sender, SizeChangedEventArgs e)
     {
-        var f = AssociatedObject;
-        var cornerRadius = MyAttachProperty.GetClipCornerRadius(f);
+        var element = AssociatedObject;
+        var cornerRadius = MyAttachProperty.GetClipCornerRadius(element);
         // The rectangle matches the current actual size, e.g. 100x40 with radius 8 clips to a
         // 100x40 rounded rectangle.
-        f.Clip = new RectangleGeometry
+        element.Clip = new RectangleGeometry
         {
             RadiusX = cornerRadius,
             RadiusY = cornerRadius,
-            Rect = new Rect(0, 0, f.ActualWidth, f.ActualHeight)
+            Rect = new Rect(0, 0, element.ActualWidth, element.ActualHeight)
         };
     }
 
