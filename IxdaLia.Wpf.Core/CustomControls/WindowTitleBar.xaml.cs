@@ -240,8 +240,8 @@ public partial class WindowTitleBar : UserControl
     /// </summary>
     /// <param name="element">下拉按钮</param>
     /// <param name="containerYTo">整个父控件下一个位置</param>
-    /// <param name="textYTo">控件动画下一个位置</param>
-    void YAnimation(UIElement element, double containerYTo, double textYTo)
+    /// <param name="buttonYTo">控件动画下一个位置</param>
+    void YAnimation(UIElement element, double containerYTo, double buttonYTo)
     {
         var storyboard = new Storyboard();
 
@@ -261,10 +261,10 @@ public partial class WindowTitleBar : UserControl
         // The button animates from its current Y, so a new click during an animation starts from
         // wherever it has got to.
         var from = (element.RenderTransform as TranslateTransform).Y; // 下拉按钮的当前y轴的位置
-        var textAnimation = new DoubleAnimation(@from, textYTo, new Duration(TimeSpan.FromSeconds(1)));
-        Storyboard.SetTarget(textAnimation, element);
-        Storyboard.SetTargetProperty(textAnimation, new PropertyPath("(UIElement.RenderTransform).(TranslateTransform.Y)"));
-        storyboard.Children.Add(textAnimation);
+        var buttonAnimation = new DoubleAnimation(@from, buttonYTo, new Duration(TimeSpan.FromSeconds(1)));
+        Storyboard.SetTarget(buttonAnimation, element);
+        Storyboard.SetTargetProperty(buttonAnimation, new PropertyPath("(UIElement.RenderTransform).(TranslateTransform.Y)"));
+        storyboard.Children.Add(buttonAnimation);
 
         // Each call starts a new storyboard, and it keeps its end values after finishing.
         storyboard.Begin();
