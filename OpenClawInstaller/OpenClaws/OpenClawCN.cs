@@ -1,4 +1,5 @@
 using IxdaLia.Pure.Contracts;
+using OpenClawInstaller.Contracts;
 using OpenClawInstaller.Deploy.Contracts;
 using Prism.Events;
 using System;
@@ -41,7 +42,7 @@ namespace OpenClawInstaller.OpenClaws
         public override async Task<bool> StartGateway()
         {
             Info("步骤 4: 启动网关...");
-            var result = await IxdaLia.Pure.Utils.AppUtils.ExecuteShellCommandAsync($"{OpenClawCliName} gateway --port 51739", true, false, "cmd.exe");
+            var result = await IxdaLia.Pure.Utils.AppUtils.ExecuteShellCommandAsync($"{OpenClawCliName} gateway --port {AppConstants.GatewayPort}", true, false, "cmd.exe");
             return result.IsSuccess;
         }
     }

@@ -69,7 +69,7 @@ namespace OpenClawInstaller.Views
 
 
                 // This port is kept when the file is absent or gateway.port is missing or null.
-                var port = 51739;
+                var port = AppConstants.GatewayPort;
                 // The gateway's access token is the one its own config holds (gateway.auth.token).
                 string token = null;
 
