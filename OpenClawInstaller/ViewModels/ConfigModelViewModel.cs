@@ -93,7 +93,6 @@ namespace OpenClawInstaller.ViewModels
             // values.
             StartCommand = new DelegateCommand(() =>
             {
-                var CanCoverage = true;
                 MyAppUtils.InitTorlaVexConfig();
 
                 configManager.WriteConfigNode(true, "HasConfig");

@@ -107,7 +107,6 @@ namespace OpenClawInstaller.ViewModels
         {
             OpenUrlCommand = null;
             OpenContactUsCommand = null;
-            OpenContactUsCommand = null;
             SubmitMsgCommand = null;
             base.DisposeCore();
         }
