@@ -32,8 +32,7 @@ namespace OpenClawInstaller.BigModels
                     new RoleContent("user", "Hello")
                 });
 
-                var json = JsonConvert.SerializeObject(dto);
-                return json;
+                return JsonConvert.SerializeObject(dto);
             }
         }
 

@@ -105,9 +105,7 @@ namespace OpenClawInstaller.Contracts
 
         public static string GetDefaultConfigDir(string subDir="") {
             string userProfile = Environment.GetFolderPath(Environment.SpecialFolder.UserProfile);
-            string cfg = Path.Combine(userProfile, ".openclaw", subDir);
-
-            return cfg;
+            return Path.Combine(userProfile, ".openclaw", subDir);
         }
 
         public static string GetAppExeDir(string subDir= "Files") => Path.Combine(AppStatics.ExeDirectory, subDir);

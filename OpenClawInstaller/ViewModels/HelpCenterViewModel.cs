@@ -63,12 +63,10 @@ namespace OpenClawInstaller.ViewModels
             // The command is enabled only for non-blank text.
             SubmitMsgCommand = new DelegateCommand(() =>
             {
-                var event_name = "User_Comment";
-
                 CustomEventParams actionParms = new CustomEventParams();
                 actionParms.Add("Action", "用户反馈");
                 actionParms.Add("Data", UserMessage);
-                MyAppUtils.Track(event_name, actionParms);
+                MyAppUtils.Track("User_Comment", actionParms);
             }, () => !UserMessage.IsNullOrBlank())
             .ObservesProperty(() => UserMessage);
         }

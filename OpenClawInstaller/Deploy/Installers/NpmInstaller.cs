@@ -88,8 +88,7 @@ namespace OpenClawInstaller.Deploy.Installers
             if (!installerPath.IsFileExists())
             {
                 TrackInstall("DownloadNodeJs");
-                string downloadUrl = nodeUrl;
-                await MyAppUtils.DownloadToAsync(downloadUrl, installerPath);
+                await MyAppUtils.DownloadToAsync(nodeUrl, installerPath);
             }
 
             TrackInstall("InstallNodeJs");
