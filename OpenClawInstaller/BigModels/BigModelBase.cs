@@ -38,11 +38,11 @@ namespace OpenClawInstaller.BigModels
 
         public async Task<ApiResponse> ConnectAsync()
         {
-            var baseUrl = _baseUrl.TrimEnd('/') + "/chat/completions";
+            var requestUrl = _baseUrl.TrimEnd('/') + "/chat/completions";
 
             // 确保请求 URL 为绝对路径，避免 HttpClient.PostAsync 抛出 InvalidOperationException
-            Uri baseUri;
-            if (!Uri.TryCreate(baseUrl, UriKind.Absolute, out baseUri))
+            Uri requestUri;
+            if (!Uri.TryCreate(requestUrl, UriKind.Absolute, out requestUri))
             {
                 // 如果 _baseUrl 不是绝对地址，返回验证失败
                 return ApiResponse.Failure("API 地址格式不正确。");
@@ -54,7 +54,7 @@ namespace OpenClawInstaller.BigModels
 
                 var content = new StringContent(RequestJson, Encoding.UTF8, "application/json");
 
-                var response = await httpClient.PostAsync(baseUri, content);
+                var response = await httpClient.PostAsync(requestUri, content);
 
                 if (response.IsSuccessStatusCode)
                 {

@@ -25,9 +25,9 @@ namespace OpenClawInstaller.Deploy.Installers
         protected abstract Task InstallAsyncCore();
 
         public event Action<double> ProgressChanged;
-        protected void OnProgressChanged(double process)
+        protected void OnProgressChanged(double progress)
         {
-            ProgressChanged?.Invoke(process);
+            ProgressChanged?.Invoke(progress);
         }
 
 
