@@ -114,13 +114,13 @@ namespace OpenClawInstaller.OpenClaws
                 return false;
             }
             // 安装完成后最多等待60秒，直到node可用
-            bool shouleWait = true;
-            for (int i = 0; shouleWait && i < 60; i++)
+            bool shouldWait = true;
+            for (int i = 0; shouldWait && i < 60; i++)
             {
                 CommandResult nodeResult = await RunCommandAsync("node", "-v", showOutput: true, showWindow: false);
                 if (nodeResult.Output.StartsWithIgnoreCase("v", StringComparison.CurrentCultureIgnoreCase))
                 {
-                    shouleWait = false;
+                    shouldWait = false;
                     //然后删除安装程序
                     try { File.Delete(installerPath); } catch { }
                     Info("✅ Node.js安装完成");
@@ -128,7 +128,7 @@ namespace OpenClawInstaller.OpenClaws
                 }
                 await Task.Delay(1000);
             }
-            return !shouleWait;
+            return !shouldWait;
         }
 
         protected async Task<CommandResult> RunCommandAsync(string command, string arguments, bool showOutput = true, int timeout = 0, bool showWindow = false)
