@@ -38,11 +38,11 @@ namespace OpenClawInstaller.ViewModels
                     WorkspaceDir = info.WorkSpace;
                     // First throws if no entry has the saved provider. The catch then shows a
                     // message and leaves CurrentModel unset, so StartCommand stays disabled.
-                    var dr = Models.First(m => m.ModelProvider == info.Provider);
-                    dr.ModelName = info.ModelName;
-                    dr.ApiKey = info.ApiKey;
-                    dr.IsValid = true;
-                    CurrentModel = dr;
+                    var savedModel = Models.First(m => m.ModelProvider == info.Provider);
+                    savedModel.ModelName = info.ModelName;
+                    savedModel.ApiKey = info.ApiKey;
+                    savedModel.IsValid = true;
+                    CurrentModel = savedModel;
 
                     UseFee = true;
                 }
