@@ -86,10 +86,10 @@ namespace OpenClawInstaller.BigModels
 
     struct RequestConnectDto
     {
-        public RequestConnectDto(string md, RoleContent[] msg)
+        public RequestConnectDto(string model, RoleContent[] messages)
         {
-            model = md;
-            messages = msg;
+            this.model = model;
+            this.messages = messages;
         }
 
         public string model { get; }
@@ -98,10 +98,10 @@ namespace OpenClawInstaller.BigModels
 
     public struct RoleContent
     {
-        public RoleContent(string r, string c)
+        public RoleContent(string role, string content)
         {
-            role = AppUtils.AssertArgumentNotNull(r, "role");
-            content = AppUtils.AssertArgumentNotNull(c, "content");
+            this.role = AppUtils.AssertArgumentNotNull(role, "role");
+            this.content = AppUtils.AssertArgumentNotNull(content, "content");
         }
 
         public string role { get; set; }
