@@ -32,18 +32,17 @@ namespace OpenClawInstaller.BigModels
                     new RoleContent("user", "Hello")
                 });
 
-                var json = JsonConvert.SerializeObject(dto);
-                return json;
+                return JsonConvert.SerializeObject(dto);
             }
         }
 
         public async Task<ApiResponse> ConnectAsync()
         {
-            var baseUrl = _baseUrl.TrimEnd('/') + "/chat/completions";
+            var requestUrl = _baseUrl.TrimEnd('/') + "/chat/completions";
 
             // 确保请求 URL 为绝对路径，避免 HttpClient.PostAsync 抛出 InvalidOperationException
-            Uri baseUri;
-            if (!Uri.TryCreate(baseUrl, UriKind.Absolute, out baseUri))
+            Uri requestUri;
+            if (!Uri.TryCreate(requestUrl, UriKind.Absolute, out requestUri))
             {
                 // 如果 _baseUrl 不是绝对地址，返回验证失败
                 return ApiResponse.Failure("API 地址格式不正确。");
@@ -55,7 +54,7 @@ namespace OpenClawInstaller.BigModels
 
                 var content = new StringContent(RequestJson, Encoding.UTF8, "application/json");
 
-                var response = await httpClient.PostAsync(baseUri, content);
+                var response = await httpClient.PostAsync(requestUri, content);
 
                 if (response.IsSuccessStatusCode)
                 {
@@ -87,10 +86,10 @@ namespace OpenClawInstaller.BigModels
 
     struct RequestConnectDto
     {
-        public RequestConnectDto(string md, RoleContent[] msg)
+        public RequestConnectDto(string model, RoleContent[] messages)
         {
-            model = md;
-            messages = msg;
+            this.model = model;
+            this.messages = messages;
         }
 
         public string model { get; }
@@ -99,10 +98,10 @@ namespace OpenClawInstaller.BigModels
 
     public struct RoleContent
     {
-        public RoleContent(string r, string c)
+        public RoleContent(string role, string content)
         {
-            role = AppUtils.AssertArgumentNotNull(r, "role");
-            content = AppUtils.AssertArgumentNotNull(c, "content");
+            this.role = AppUtils.AssertArgumentNotNull(role, "role");
+            this.content = AppUtils.AssertArgumentNotNull(content, "content");
         }
 
         public string role { get; set; }
